@@ -1,0 +1,6 @@
+# The environment of every run (tests, README commands); source it: . ./env.sh
+export MONO_IOMAP=all
+export RUN_SCRATCH="${RUN_SCRATCH:-$(pwd)/.scratch}"
+mkdir -p "$RUN_SCRATCH/registry" "$RUN_SCRATCH/eventlog"
+export MONO_REGISTRY_PATH="$RUN_SCRATCH/registry"
+export MONO_EVENTLOG_TYPE="local:$RUN_SCRATCH/eventlog"
