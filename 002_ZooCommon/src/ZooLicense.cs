@@ -825,7 +825,7 @@ namespace ZooCommon
         ValidLicenseClients.Clear();
         if (config.ValidLicenseClients != null)
         {
-          ValidLicenseClients = config.ValidLicenseClients;
+          ValidLicenseClients = new List<string>(config.ValidLicenseClients);
         }
         RegisteredOwner = config.RegisteredOwner;
         RegisteredOrganization = config.RegisteredOrganization;
