@@ -14,9 +14,44 @@ namespace Example
       switch (command)
       {
         case "zoo": return Zoo(rest);
+        case "updates": return Updates();
       }
       Console.Error.WriteLine("usage: Example.exe <subcommand> [arguments]; see README.md");
       return 2;
+    }
+
+    /// <summary>
+    /// As a client of the update service would: connects, echoes, registers a product, prints its
+    /// update status until an update is available (or a minute passed), then the service's log.
+    /// </summary>
+    static int Updates()
+    {
+      var product = new Guid("60515F84-8F7F-41da-801D-1C87E32F88F5");
+      var version = new Version(5, 0, 0, 0);
+      var culture = new System.Globalization.CultureInfo("en-US");
+      using (var channel = new SolbeLor.ClientChannel())
+      {
+        channel.Create("localhost");
+        channel.Echo("hello");
+        Console.WriteLine("Service version {0}", channel.GetServiceVersion());
+        var caller = SolbeLor.CallerId.ForCurrentUser();
+        channel.RegisterProduct(caller, product, version, SolbeLor.Platform.Win64, SolbeLor.Edition.Release, culture, SolbeLor.StabilityLevel.Stable);
+        string last = null;
+        for (int i = 0; i < 120; i++)
+        {
+          var status = channel.GetUpdateStatus(caller, product, version, SolbeLor.Platform.Win64, SolbeLor.Edition.Release, culture, SolbeLor.StabilityLevel.Stable);
+          string text = status.ToString();
+          if (text != last)
+            Console.WriteLine(text);
+          last = text;
+          if (status.IsUpdateAvailable)
+            break;
+          System.Threading.Thread.Sleep(500);
+        }
+        foreach (var line in channel.GetEventLogs())
+          Console.WriteLine("{0:s} {1} {2}", line.UtcDate, line.LogLevel, line.Message);
+      }
+      return 0;
     }
 
     /// <summary>zoo install &lt;installer arguments…&gt; | installed &lt;productId&gt; &lt;buildType&gt; | uninstall &lt;productId&gt;</summary>

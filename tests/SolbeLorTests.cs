@@ -11,7 +11,8 @@ namespace Tests
     [Fact]
     public void LogEventWritesItsJsonEventToTheEventLog()
     {
-      string source = Environment.Is64BitProcess ? "Rhino 5.0 (64-bit)" : "Rhino 5.0 (32-bit)";
+      ServiceFixture.RegisterAnalyticsSource();
+      string source = ServiceFixture.AnalyticsSource;
       string value = Guid.NewGuid().ToString();
       Analytics.LogEvent("TestEvent", "Key", value);
 

@@ -12,7 +12,6 @@ using System.Timers;
 using ICSharpCode.SharpZipLib.Zip;
 using SolbeLor;
 using Microsoft.Win32;
-using SharpBITS.Base;
 
 namespace DorriMex
 {
@@ -87,8 +86,15 @@ namespace DorriMex
         {
           if (log.LogDisplayName == "TelteRa")
           {
-            log.MaximumKilobytes = 4 * 1024; // max size in kilobytes (4 megabytes)
-            log.ModifyOverflowPolicy(OverflowAction.OverwriteAsNeeded, 365); // keep 365 days, overwrite as need
+            try
+            {
+              log.MaximumKilobytes = 4 * 1024; // max size in kilobytes (4 megabytes)
+              log.ModifyOverflowPolicy(OverflowAction.OverwriteAsNeeded, 365); // keep 365 days, overwrite as need
+            }
+            catch (NotSupportedException)
+            {
+              // Mono's local event log has no size or overflow settings.
+            }
           }
         }
 
@@ -342,19 +348,19 @@ namespace DorriMex
             if (product.InstalledVersion < version_info.Version || version_info.Rollback)
             {
               DownloadState product_download_state = DownloadManager.GetDownloadState(version_info.DownloadUrl, target_product_download_file_path);
+              bool extract = false;
+              // .msi and .exe files, in any letter case, are started with extract set to true.
+              if(target_product_download_file_path.EndsWith(".msi", System.StringComparison.InvariantCultureIgnoreCase))
+              {
+                extract = true;
+              }
+              else if(target_product_download_file_path.EndsWith(".exe", System.StringComparison.InvariantCultureIgnoreCase))
+              {
+                extract = true;
+              }
               if (product_download_state == null)
               {
                 Log.Debug("Starting download: '{0}' -> '{1}'", version_info.DownloadUrl, target_product_download_file_path);
-                bool extract = false;
-                // .msi and .exe files, in any letter case, are started with extract set to true.
-                if(target_product_download_file_path.EndsWith(".msi", System.StringComparison.InvariantCultureIgnoreCase))
-                {
-                  extract = true;
-                }
-                else if(target_product_download_file_path.EndsWith(".exe", System.StringComparison.InvariantCultureIgnoreCase))
-                {
-                  extract = true;
-                }
                 DownloadManager.BeginDownload(version_info.DownloadUrl, target_product_download_file_path,
                                               5, Program.Settings.DownloadRetryInterval, extract);
 				
@@ -371,7 +377,7 @@ namespace DorriMex
                   // Ensure all files related to download_state (and any download service api state) are removed prior to beginning a new download.
                   DownloadManager.CancelDownload(version_info.DownloadUrl, target_product_download_file_path, CancelDownloadOptions.DeletePayload);
                   DownloadManager.BeginDownload(version_info.DownloadUrl, target_product_download_file_path,
-                                               5, Program.Settings.DownloadRetryInterval, false);
+                                               5, Program.Settings.DownloadRetryInterval, extract);
 
                   active = true;
                   continue;
@@ -451,7 +457,7 @@ namespace DorriMex
           }
 
           Log.Debug("Service is active; restarting download timer with delay of {0}",
-              Program.Settings.MinimumActiveDownloadInterval.ToString());
+              TimeSpan.FromMilliseconds(m_download_timer.Interval).ToString());
           m_download_timer.Start();
         }
         else
@@ -555,14 +561,59 @@ namespace DorriMex
       upload_thread.Start(logSource);
     }
 
+    /// <summary>
+    /// The service's own log, the way ExportAndUploadAnalyticsLog works: at most once per
+    /// LogUploadInterval, the entries since the last export are saved as CSV, zipped and uploaded
+    /// on a background thread.
+    /// </summary>
     internal void ExportAndUploadLogfile()
     {
+      Thread upload_thread = new Thread(_ExportAndUploadLogfile)
+      {
+        IsBackground = true
+      };
+      upload_thread.Start(Program.EventLogSource);
+    }
+
+    void _ExportAndUploadLogfile(Object data)
+    {
+      lock (m_locker)
+      {
+        try
+        {
+          string logSource = (string)data;
+          RegistryKey root_key = Registry.LocalMachine.CreateSubKey(@"Software\TelteRa\TelteRaUpdate\5");
+          string reg_key_name = logSource + "-LastUploaded";
+          DateTime last_uploaded;
+          if (!DateTime.TryParse(root_key.GetValue(reg_key_name) as string, out last_uploaded))
+            last_uploaded = DateTime.MinValue;
+
+          TimeSpan elapsed = DateTime.Now - last_uploaded;
+          if (elapsed < Program.Settings.LogUploadInterval)
+          {
+            Log.Debug("Log '{0}' was uploaded {1} ago; skipping upload", logSource, elapsed.ToString());
+            return;
+          }
+
+          string filename = Path.Combine(Globals.DownloadManager.DownloadCacheRoot, "logs", "servicelog.csv");
+          string zipPath = Path.Combine(Globals.DownloadManager.DownloadCacheRoot, "logs", "servicelog.zip");
+          Log.SaveToCsv(filename);
+          new BitsUploadManager().ZipAndUploadFile(filename, zipPath,
+            "http://uploads.example/errorreporting/servicelog.zip");
+          Log.Success("Uploaded {0}", zipPath);
+          root_key.SetValue(reg_key_name, DateTime.Now.ToString("s"));
+        }
+        catch (Exception ex)
+        {
+          Log.Exception(ex, "_ExportAndUploadLogfile Worker Thread Exception");
+        }
+      }
     }
 
     #region PingClients
 
     /// <summary>
-    /// Hosts ClientService on a named pipe under GetServicePath("localhost") with the relative
+    /// Hosts ClientService on a named pipe (net.tcp under Mono) under GetServicePath("localhost") with the relative
     /// address "pipe". Each step logs and rethrows with its own message so the failing step shows
     /// in the event log; StartService catches the final exception.
     /// </summary>
@@ -580,7 +631,7 @@ namespace DorriMex
 
       try
       {
-        m_client_host.AddServiceEndpoint(typeof(IClientService), new NetNamedPipeBinding(), "pipe");
+        m_client_host.AddServiceEndpoint(typeof(IClientService), ClientChannel.CreateBinding(), "pipe");
       }
       catch
       {

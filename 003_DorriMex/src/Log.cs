@@ -77,7 +77,8 @@ namespace DorriMex
             var firstComma = message.IndexOf(',');
             var lastComma = message.LastIndexOf(',');
             var logLevel = LogLevel.None;
-            Enum.TryParse(message.Substring(0, firstComma), out logLevel);
+            if (!Enum.TryParse(message.Substring(0, firstComma), out logLevel))
+              logLevel = LogLevel.None;
             line.LogLevel = logLevel;
             line.ServiceVersion = Version.Parse(message.Substring(lastComma + 1));
             line.Message = message.Substring(firstComma + 1, lastComma - firstComma - 1);
@@ -116,7 +117,7 @@ namespace DorriMex
     static int GetLastMatchingEntry(List<EventLogEntry> entries, string logSource, string content)
     {
       int result = 0;
-      result = entries.Count - 1;
+      result = Math.Max(0, entries.Count - 1);
       for (; result > 0; result--)
       {
         EventLogEntry entry = entries[result];
@@ -498,7 +499,7 @@ namespace DorriMex
       }
 
       // 0xFFFF gives failure entries their own event id.
-      Write(0xFFFF, LogLevel.Failure, sb.ToString(), args);
+      Write(0xFFFF, LogLevel.Exception, sb.ToString(), args);
     }
 
     #endregion
@@ -519,7 +520,7 @@ namespace DorriMex
             break;
 
           case LogLevel.Error:
-          case LogLevel.Failure:
+          case LogLevel.Exception:
             entryType = EventLogEntryType.Error;
             break;
 
@@ -536,15 +537,11 @@ namespace DorriMex
 
         if (args != null)
         {
-          // This replacement wraps each "{n}" placeholder in extra
-          // braces so the call to String.Format, below, outputs the
-          // argument enclosed in braces.
-          var messageModified = message;
-          // Example: "Uploaded {0}" with "a.zip" becomes "Uploaded {{{{{0}}}}}" and formats to
-          // "Uploaded {{a.zip}}". Any other brace in the message, such as JSON text or a stack
-          // trace, makes String.Format throw and the entry is dropped. args is non-null for every
-          // params call, even one with no arguments.
-          messageModified = Regex.Replace(messageModified, "\\{(\\d+)\\}", "{{{{{$1}}}}}");
+          // Every other brace is escaped, and each "{n}" placeholder is wrapped in one pair of
+          // extra braces so the call to String.Format, below, outputs the argument enclosed in
+          // braces: "Uploaded {0}" with "a.zip" formats to "Uploaded {a.zip}".
+          var messageModified = message.Replace("{", "{{").Replace("}", "}}");
+          messageModified = Regex.Replace(messageModified, "\\{\\{(\\d+)\\}\\}", "{{{$1}}}");
           message = String.Format(messageModified, args);
           // NOTE: commas are fine but not quotes
           message = message.Replace("\"", "'");

@@ -19,14 +19,35 @@ namespace SolbeLor
     /// </param>
     public static string GetServicePath(string hostname)
     {
+        if (IsMono)
+          return string.Format("net.tcp://{0}:{1}/teltera/mcneelupdate/5/", hostname, MonoTcpPort);
         return string.Format("net.pipe://{0}/teltera/mcneelupdate/5/", hostname);
+    }
+
+    /// <summary>
+    /// Mono's WCF has no client channel over named pipes, so under Mono the service and its
+    /// clients talk net.tcp on this local port instead.
+    /// </summary>
+    public const int MonoTcpPort = 47805;
+
+    static bool IsMono
+    {
+      get { return Type.GetType("Mono.Runtime") != null; }
+    }
+
+    /// <summary>The binding of the service endpoint and of its clients: net.pipe, or net.tcp under Mono.</summary>
+    public static System.ServiceModel.Channels.Binding CreateBinding()
+    {
+      if (IsMono)
+        return new NetTcpBinding(SecurityMode.None);
+      return new NetNamedPipeBinding();
     }
 
     string m_host_name;
 
     ChannelFactory<IClientService> m_factory;
     IClientService m_channel;
-    NetNamedPipeBinding m_binding;
+    System.ServiceModel.Channels.Binding m_binding;
     EndpointAddress m_endpoint;
     private object m_locker;
     private bool m_disposed;
@@ -302,7 +323,7 @@ namespace SolbeLor
       bool rc = false;
       try
       {
-        m_binding = new NetNamedPipeBinding();
+        m_binding = CreateBinding();
         string path = GetServicePath(m_host_name) + "pipe";
         m_endpoint = new EndpointAddress(path);
         m_factory = new ChannelFactory<IClientService>(m_binding, m_endpoint);

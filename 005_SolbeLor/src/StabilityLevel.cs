@@ -27,6 +27,11 @@ namespace SolbeLor
     Weekly = 125,
 
     /// <summary>
+    /// Milestone build between the weekly builds and the release candidates.
+    /// </summary>
+    Milestone = 150,
+
+    /// <summary>
     /// About as stable as you can get before release.
     /// </summary>
     ReleaseCandidate = 200,
