@@ -15,6 +15,9 @@ namespace Example
       {
         case "zoo": return Zoo(rest);
         case "updates": return Updates();
+        case "file-open": return FileOpen();
+        case "file-save": return FileSave();
+        case "autosave-recovery": return AutosaveRecovery(rest);
       }
       Console.Error.WriteLine("usage: Example.exe <subcommand> [arguments]; see README.md");
       return 2;
@@ -51,6 +54,39 @@ namespace Example
         foreach (var line in channel.GetEventLogs())
           Console.WriteLine("{0:s} {1} {2}", line.UtcDate, line.LogLevel, line.Message);
       }
+      return 0;
+    }
+
+    /// <summary>The host's Open command: its own model types, then the import plug-ins' types.</summary>
+    static int FileOpen()
+    {
+      var dialog = new Rhino.WindowsAPI.RhinoFileOpenDialog { Title = "Open" };
+      dialog.AddFileType("Rhino 3D Models (*.3dm)", "*.3dm");
+      dialog.ReadFileTypesFromRegistry();
+      var rc = dialog.ShowDialog();
+      Console.WriteLine("{0} {1} filter {2}", rc, dialog.FileName, dialog.SelectedFileTypeIndex);
+      return 0;
+    }
+
+    /// <summary>The host's Save As command: model versions and export plug-in types, with the save options.</summary>
+    static int FileSave()
+    {
+      var dialog = new Rhino.WindowsAPI.RhinoFileSaveDialog { Title = "Save As", DefaultFileName = "Untitled" };
+      dialog.ReadFileTypesFromRegistry();
+      var rc = dialog.ShowDialog();
+      Console.WriteLine("{0} {1} filter {2} SaveSmall={3} SaveGeometryOnly={4} SaveTextures={5}", rc, dialog.FileName,
+        dialog.SelectedFileTypeIndex, dialog.SaveSmall, dialog.SaveGeometryOnly, dialog.SaveTextures);
+      return 0;
+    }
+
+    /// <summary>autosave-recovery &lt;original&gt; &lt;autosave&gt; [&lt;emergency&gt;]: the host's start after a crash.</summary>
+    static int AutosaveRecovery(string[] args)
+    {
+      var recovery = args.Length > 2
+        ? new Rhino.WindowsAPI.AutosaveRecovery(args[0], args[1], args[2])
+        : new Rhino.WindowsAPI.AutosaveRecovery(args[0], args[1]);
+      string[] files = recovery.PromptForFilesToRecover();
+      Console.WriteLine(files == null ? "(nothing to open)" : string.Join(Environment.NewLine, files));
       return 0;
     }
 

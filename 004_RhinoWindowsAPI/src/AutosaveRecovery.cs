@@ -30,26 +30,24 @@ namespace Rhino.WindowsAPI
       RecoverCandidate c3 = new RecoverCandidate(m_emergencySaveFile, FileType.EmergencySave);
       List<RecoverCandidate> list = new List<RecoverCandidate>();
 
-      // Order matters to the pruning below. A path only needs to be non-empty to be added; the
-      // file need not exist.
-      if (c3.FileInfo != null)
+      // Order matters to the pruning below. Only files that exist are added.
+      if (c3.FileInfo != null && c3.FileInfo.Exists)
         list.Add(c3);
-      if (c2.FileInfo != null)
+      if (c2.FileInfo != null && c2.FileInfo.Exists)
         list.Add(c2);
-      if (c1.FileInfo != null)
+      if (c1.FileInfo != null && c1.FileInfo.Exists)
         list.Add(c1);
 
-      // Drops each entry that is newer than the one before it, so the kept entries never rise in
-      // write time. Example: emergency 10:00, autosave 10:05, original 9:00 keeps emergency and
-      // original.
-      for (int i = 1; i <= list.Count - 1; i++)
+      // Drops each entry that is older than the newest one kept before it. Example: emergency
+      // 10:00, autosave 10:05, original 9:00 keeps emergency and autosave.
+      DateTime newest = DateTime.MinValue;
+      for (int i = 0; i < list.Count; i++)
       {
-        if (i > list.Count - 1) break;
-
-        if (list[i - 1].FileInfo.LastWriteTime < list[i].FileInfo.LastWriteTime)
-        {
+        DateTime written = list[i].FileInfo.LastWriteTime;
+        if (written < newest)
           list.RemoveAt(i--);
-        }
+        else
+          newest = written;
       }
 
       // Two or more survivors go to the dialog, where cancelling returns null. One survivor opens

@@ -373,8 +373,10 @@ namespace Rhino.WindowsAPI
       m_filters.Add(new CommonFileDialogFilter(UI.Localization.LocalizeString("Rhino 3D Model - Version 3", 7), "*.3dm"));
       m_filters.Add(new CommonFileDialogFilter(UI.Localization.LocalizeString("Rhino 3D Model - Version 2", 8), "*.3dm"));
 
-      m_filters.AddRange(RhinoRegistry.ReadFileTypesFromRegistry(RhinoPluginType.FileExport));
-      m_filters.Sort((c1, c2) => c1.DisplayName.CompareTo(c2.DisplayName));
+      // then the plug-in file types, sorted by name
+      List<CommonFileDialogFilter> plugin_filters = new List<CommonFileDialogFilter>(RhinoRegistry.ReadFileTypesFromRegistry(RhinoPluginType.FileExport));
+      plugin_filters.Sort((c1, c2) => c1.DisplayName.CompareTo(c2.DisplayName));
+      m_filters.AddRange(plugin_filters);
     }
 
     /// <summary>

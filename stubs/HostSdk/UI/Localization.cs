@@ -1,0 +1,11 @@
+// Stand-in of the host SDK's localization: every text is returned in English.
+namespace Rhino.UI
+{
+  public static class Localization
+  {
+    public static string LocalizeString(string english, int contextId)
+    {
+      return english;
+    }
+  }
+}
