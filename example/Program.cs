@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 
 namespace Example
@@ -15,6 +17,7 @@ namespace Example
       {
         case "zoo": return Zoo(rest);
         case "updates": return Updates();
+        case "export-xaml": return ExportXaml(rest);
         case "file-open": return FileOpen();
         case "file-save": return FileSave();
         case "autosave-recovery": return AutosaveRecovery(rest);
@@ -55,6 +58,87 @@ namespace Example
           Console.WriteLine("{0:s} {1} {2}", line.UtcDate, line.LogLevel, line.Message);
       }
       return 0;
+    }
+
+    /// <summary>
+    /// The host's part for a hosted plug-in assembly: creates the plug-in class and every command
+    /// class, as the host does when it loads the assembly.
+    /// </summary>
+    static T LoadPlugIn<T>() where T : class
+    {
+      T plugin = null;
+      foreach (Type type in typeof(T).Assembly.GetTypes().Where(t => !t.IsAbstract && t.GetConstructor(Type.EmptyTypes) != null))
+      {
+        if (typeof(T).IsAssignableFrom(type))
+          plugin = (T)Activator.CreateInstance(type);
+        else if (typeof(Rhino.Commands.Command).IsAssignableFrom(type) || typeof(RMA.Rhino.MRhinoTestCommand).IsAssignableFrom(type))
+          Activator.CreateInstance(type);
+      }
+      return plugin;
+    }
+
+    /// <summary>
+    /// export-xaml &lt;model.obj&gt; &lt;out.xaml&gt; [--batch [Name=Value …]] [--selected]: the host's Export
+    /// with the document read from an OBJ file (o/v/vn/f lines; --selected: its first object is selected).
+    /// </summary>
+    static int ExportXaml(string[] args)
+    {
+      var plugin = LoadPlugIn<export_xaml.export_xamlPlugIn>();
+      plugin.OnLoadPlugIn();
+      RMA.Rhino.MRhinoDoc doc = ReadObj(args[0]);
+      RMA.Rhino.RhUtil.RhinoApp().m_active_doc = doc;
+      var options = new RMA.Rhino.IRhinoFileWriteOptions();
+      options.SetMode(RMA.Rhino.IRhinoFileWriteOptions.ModeFlag.BatchMode, args.Contains("--batch"));
+      options.SetMode(RMA.Rhino.IRhinoFileWriteOptions.ModeFlag.SelectedMode, args.Contains("--selected"));
+      if (args.Contains("--selected") && doc.m_objects.Count > 0)
+        doc.m_objects[0].m_selected = true;
+      if (args.Contains("--batch"))
+        Rhino.RhinoApp.RunScript("-_Export " + string.Join(" ", args.Skip(2).Where(a => a.Contains("="))) + " _Enter", true);
+      int rc = plugin.WriteFile(args[1], 0, ref doc, ref options);
+      Console.WriteLine(rc == 1 ? "Exported " + args[1] : "Export failed");
+      return rc == 1 ? 0 : 1;
+    }
+
+    static RMA.Rhino.MRhinoDoc ReadObj(string path)
+    {
+      var doc = new RMA.Rhino.MRhinoDoc();
+      var points = new List<RMA.OpenNURBS.On3dPoint>();
+      var normals = new List<RMA.OpenNURBS.On3dVector>();
+      RMA.OpenNURBS.OnMesh mesh = null;
+      var map = new Dictionary<int, int>();
+      foreach (string line in File.ReadAllLines(path))
+      {
+        string[] w = line.Split(new[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries);
+        if (w.Length == 0) continue;
+        double[] n = w.Skip(1).Select(x => double.TryParse(x.Split('/')[0], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out double d) ? d : 0).ToArray();
+        if (w[0] == "o" || (w[0] == "f" && mesh == null))
+        {
+          mesh = new RMA.OpenNURBS.OnMesh();
+          map.Clear();
+          doc.AddObject(new RMA.Rhino.MRhinoObject(mesh, new RMA.OpenNURBS.On3dmObjectAttributes { m_name = w[0] == "o" && w.Length > 1 ? w[1] : null }));
+        }
+        else if (w[0] == "v") points.Add(new RMA.OpenNURBS.On3dPoint(n[0], n[1], n[2]));
+        else if (w[0] == "vn") normals.Add(new RMA.OpenNURBS.On3dVector(n[0], n[1], n[2]));
+        else if (w[0] == "f")
+        {
+          var face = new RMA.OpenNURBS.OnMeshFace();
+          var corners = w.Skip(1).Take(4).Select(c => c.Split('/')).ToArray();
+          for (int i = 0; i < 4; i++)
+          {
+            string[] c = corners[Math.Min(i, corners.Length - 1)];
+            int v = int.Parse(c[0]) - 1;
+            if (!map.TryGetValue(v, out int local))
+            {
+              local = map[v] = mesh.m_V.Count;
+              mesh.m_V.Add(points[v]);
+              if (c.Length > 2 && c[2].Length > 0) mesh.m_N.Add(normals[int.Parse(c[2]) - 1]);
+            }
+            face.vi[i] = local;
+          }
+          mesh.m_F.Add(face);
+        }
+      }
+      return doc;
     }
 
     /// <summary>The host's Open command: its own model types, then the import plug-ins' types.</summary>

@@ -384,7 +384,7 @@ namespace export_xaml
       {
         return 0;
       }
-      att.InnerXml = idef.Name();
+      att.Value = idef.Name();
       newModel3DGroup.Attributes.Append(att);
 
       // Now write the geometry
@@ -433,7 +433,7 @@ namespace export_xaml
             }
             // Nested instances refer to their definition by name, matching the x:Key written for
             // it above.
-            att.InnerXml = insObj.InstanceDefinition().Name();
+            att.Value = insObj.InstanceDefinition().Name();
             staticResource.Attributes.Append(att);
 
             // Add a Model3DGroup.Transform element as we will need
@@ -1583,7 +1583,7 @@ namespace export_xaml
                 }
 
                 // Write the geometry definition
-                att.InnerXml = string.Format("{{StaticResource {0}}}", insObj.InstanceDefinition().Name());
+                att.Value = string.Format("{{StaticResource {0}}}", insObj.InstanceDefinition().Name());
                 viewPortNode.Attributes.Append(att);
 
                 // Write the ModelVisual3D's transform. These instance transform's use the

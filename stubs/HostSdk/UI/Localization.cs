@@ -7,5 +7,10 @@ namespace Rhino.UI
     {
       return english;
     }
+
+    /// <summary>The form is already in English.</summary>
+    public static void LocalizeForm(System.Windows.Forms.Control form)
+    {
+    }
   }
 }
