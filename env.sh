@@ -4,3 +4,5 @@ export RUN_SCRATCH="${RUN_SCRATCH:-$(pwd)/.scratch}"
 mkdir -p "$RUN_SCRATCH/registry" "$RUN_SCRATCH/eventlog"
 export MONO_REGISTRY_PATH="$RUN_SCRATCH/registry"
 export MONO_EVENTLOG_TYPE="local:$RUN_SCRATCH/eventlog"
+# the native render-kit stand-in (stubs/rdk, built by build.sh)
+export LD_LIBRARY_PATH="$(pwd)/stubs/rdk${LD_LIBRARY_PATH:+:$LD_LIBRARY_PATH}"

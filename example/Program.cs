@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
 
 namespace Example
 {
@@ -18,6 +20,8 @@ namespace Example
         case "zoo": return Zoo(rest);
         case "updates": return Updates();
         case "export-xaml": return ExportXaml(rest);
+        case "licenses": return Licenses();
+        case "subnode": return SubNode();
         case "file-open": return FileOpen();
         case "file-save": return FileSave();
         case "autosave-recovery": return AutosaveRecovery(rest);
@@ -64,15 +68,33 @@ namespace Example
     /// The host's part for a hosted plug-in assembly: creates the plug-in class and every command
     /// class, as the host does when it loads the assembly.
     /// </summary>
-    static T LoadPlugIn<T>() where T : class
+    static T LoadPlugIn<T>(Type inAssembly = null) where T : class
     {
       T plugin = null;
-      foreach (Type type in typeof(T).Assembly.GetTypes().Where(t => !t.IsAbstract && t.GetConstructor(Type.EmptyTypes) != null))
+      Type[] types;
+      try
       {
-        if (typeof(T).IsAssignableFrom(type))
-          plugin = (T)Activator.CreateInstance(type);
-        else if (typeof(Rhino.Commands.Command).IsAssignableFrom(type) || typeof(RMA.Rhino.MRhinoTestCommand).IsAssignableFrom(type))
-          Activator.CreateInstance(type);
+        types = (inAssembly ?? typeof(T)).Assembly.GetTypes();
+      }
+      catch (ReflectionTypeLoadException ex)
+      {
+        types = ex.Types.Where(t => t != null).ToArray();   // the WPF types, where there is no WPF (Mono)
+      }
+      foreach (Type type in types)
+      {
+        try
+        {
+          if (type.IsAbstract || type.GetConstructor(Type.EmptyTypes) == null)
+            continue;
+          if (typeof(T).IsAssignableFrom(type))
+            plugin = (T)Activator.CreateInstance(type);
+          else if (typeof(Rhino.Commands.Command).IsAssignableFrom(type) || typeof(RMA.Rhino.MRhinoTestCommand).IsAssignableFrom(type))
+            Activator.CreateInstance(type);
+        }
+        catch (TypeLoadException)
+        {
+          // a WPF type, where there is no WPF (Mono)
+        }
       }
       return plugin;
     }
@@ -139,6 +161,56 @@ namespace Example
         }
       }
       return doc;
+    }
+
+    /// <summary>The host's licence list as the stand-in holds it: one licence of each kind.</summary>
+    static void FillHostLicenses()
+    {
+      Rhino.PlugIns.LicenseUtils.Licenses.Clear();
+      Rhino.PlugIns.LicenseUtils.Licenses.AddRange(new[]
+      {
+        new Rhino.PlugIns.LicenseStatus { ProductId = Guid.NewGuid(), LicenseTitle = "Modeler 5.0", SerialNumber = "5-1111-2222", LicenseType = Rhino.PlugIns.LicenseType.Standalone, BuildType = Rhino.PlugIns.LicenseBuildType.Release },
+        new Rhino.PlugIns.LicenseStatus { ProductId = Guid.NewGuid(), LicenseTitle = "Renderer 2.0", SerialNumber = "R2-3333", LicenseType = Rhino.PlugIns.LicenseType.NetworkLoanedOut, BuildType = Rhino.PlugIns.LicenseBuildType.Release },
+        new Rhino.PlugIns.LicenseStatus { ProductId = Guid.NewGuid(), LicenseTitle = "Animator 1.0", SerialNumber = "A1-4444", LicenseType = Rhino.PlugIns.LicenseType.NetworkCheckedOut, CheckOutExpirationDate = DateTime.Today.AddDays(10), BuildType = Rhino.PlugIns.LicenseBuildType.Release },
+        new Rhino.PlugIns.LicenseStatus { ProductId = Guid.NewGuid(), LicenseTitle = "Scripting Tools", SerialNumber = "S-5555", LicenseType = Rhino.PlugIns.LicenseType.Network, BuildType = Rhino.PlugIns.LicenseBuildType.Release },
+      });
+    }
+
+    /// <summary>licenses: the host loads the plug-in and shows its Options page in a plain Options window.</summary>
+    static int Licenses()
+    {
+      FillHostLicenses();
+      var plugin = LoadPlugIn<Rhino.PlugIns.PlugIn>(typeof(LicenseOptions.LicenseOptionsPlugIn));
+      Console.WriteLine("Load time: {0}", plugin.LoadTime);
+      foreach (Rhino.UI.OptionsDialogPage page in plugin.CollectOptionsDialogPages())
+      {
+        Console.WriteLine("Options page: {0}", page.LocalPageTitle);
+        var window = new Form { Text = "Options - " + page.LocalPageTitle, ClientSize = page.PageControl.Size };
+        page.PageControl.Dock = DockStyle.Fill;
+        window.Controls.Add(page.PageControl);
+        Application.Run(window);
+      }
+      return 0;
+    }
+
+    /// <summary>subnode: a render-kit sub-node control in a window, its values set and read back through the native control.</summary>
+    static int SubNode()
+    {
+      var window = new Form { Text = "Sub-node", ClientSize = new System.Drawing.Size(320, 60) };
+      var control = new RhinoWindows.Forms.Controls.Render.SubNodeControl { Dock = DockStyle.Top, Height = 30 };
+      window.Controls.Add(control);
+      window.Shown += (s, e) =>
+      {
+        control.ChildSlotName = "Bump";
+        control.ShowCheckBox = true;
+        control.CheckBoxEnabled = true;
+        control.IsChecked = true;
+        control.AmountValue = 0.75;
+        control.ParentInstanceList = new[] { Guid.NewGuid(), Guid.NewGuid() };
+        Console.WriteLine("Slot {0}, checked {1}, amount {2}, varies {3}", control.ChildSlotName, control.IsChecked, control.AmountValue, control.Varies);
+      };
+      Application.Run(window);
+      return 0;
     }
 
     /// <summary>The host's Open command: its own model types, then the import plug-ins' types.</summary>

@@ -96,19 +96,19 @@ namespace LicenseOptions
 
       var alpha = 255;
 
-      // An 8 pixel dot sits along the icon's bottom edge: green on the left for CheckedIn, yellow
-      // in the centre for Used, red on the right for Released, and none for NoLicense.
+      // An 8 pixel dot sits along the icon's bottom edge: green on the left for NetworkCheckedOut, yellow
+      // in the centre for NetworkLoanedOut, red on the right for Network, and none for Standalone.
       switch (m_status.LicenseType)
       {
-        case LicenseType.CheckedIn:
+        case LicenseType.NetworkCheckedOut:
           DrawCircle(new Rectangle(icon_rect.Left + 2, icon_rect.Bottom - 10, 8, 8), new SolidBrush(Color.FromArgb(alpha, Color.LawnGreen)), e.Graphics);
           break;
-        case LicenseType.NoLicense:
+        case LicenseType.Standalone:
           break;
-        case LicenseType.Used:
+        case LicenseType.NetworkLoanedOut:
           DrawCircle(new Rectangle((icon_rect.Left + icon_rect.Width / 2) - 4, icon_rect.Bottom - 10, 8, 8), new SolidBrush(Color.FromArgb(alpha, Color.Yellow)), e.Graphics);
           break;
-        case LicenseType.Released:
+        case LicenseType.Network:
           DrawCircle(new Rectangle(icon_rect.Right - 10, icon_rect.Bottom - 10, 8, 8), new SolidBrush(Color.FromArgb(alpha, Color.Red)), e.Graphics);
           break;
 
@@ -145,10 +145,10 @@ namespace LicenseOptions
       third_line_rect.Offset(0, line_height);
       switch (m_status.LicenseType)
       {
-        case LicenseType.Released:
+        case LicenseType.Network:
           e.Graphics.DrawString(Localization.LocalizeString("Zoo: License Released", 2), font, brush, third_line_rect);
           break;
-        case LicenseType.CheckedIn:
+        case LicenseType.NetworkCheckedOut:
           string msg;
           if (m_status.CheckOutExpirationDate.HasValue)
             msg = string.Format(Localization.LocalizeString("Zoo: License Checked Out Until {0}", 3), m_status.CheckOutExpirationDate.Value.ToShortDateString());
@@ -157,10 +157,10 @@ namespace LicenseOptions
 
           e.Graphics.DrawString(msg, font, brush, third_line_rect);
           break;
-        case LicenseType.Used:
+        case LicenseType.NetworkLoanedOut:
           e.Graphics.DrawString(Localization.LocalizeString("Zoo: License In Use", 5), font, brush, third_line_rect);
           break;
-        case LicenseType.NoLicense:
+        case LicenseType.Standalone:
           e.Graphics.DrawString(Localization.LocalizeString("Standalone License", 6), font, brush, third_line_rect);
           break;
       }

@@ -55,7 +55,8 @@ namespace LicenseOptions
 
     /// <summary>
     /// Convert needs exactly one selected row and a standalone license. The check-in button follows
-    /// any selected CheckedIn row, and the check-out button follows any selected Used row.
+    /// any selected NetworkCheckedOut row, and the check-out button follows any selected
+    /// NetworkLoanedOut row.
     /// </summary>
     void OnSelectedItemsChanged(object sender, EventArgs e)
     {
@@ -69,13 +70,13 @@ namespace LicenseOptions
 
         switch (license_item.LicenseStatus.LicenseType)
         {
-          case LicenseType.NoLicense:
+          case LicenseType.Standalone:
             unlicensed = true;
             break;
-          case LicenseType.Used:
+          case LicenseType.NetworkLoanedOut:
             checked_out = true;
             break;
-          case LicenseType.CheckedIn:
+          case LicenseType.NetworkCheckedOut:
             checked_in = true;
             break;
         }
@@ -100,7 +101,7 @@ namespace LicenseOptions
 
     /// <summary>
     /// Only standalone rows are converted. If ConvertLicense returns false, the row keeps its
-    /// state; otherwise it becomes Used. Afterwards the buttons are recomputed and the list is
+    /// state; otherwise it becomes NetworkLoanedOut. Afterwards the buttons are recomputed and the list is
     /// repainted.
     /// </summary>
     void OnClickConvert(object sender, EventArgs e)
@@ -108,12 +109,12 @@ namespace LicenseOptions
       foreach (var item in m_licenseListBox.SelectedItems)
       {
         var license_list_item = item as LicenseListBoxItem;
-        if (null != license_list_item && LicenseType.NoLicense == license_list_item.LicenseStatus.LicenseType)
+        if (null != license_list_item && LicenseType.Standalone == license_list_item.LicenseStatus.LicenseType)
         {
           if (!LicenseUtils.ConvertLicense(license_list_item.LicenseStatus.ProductId))
             continue;
 
-          license_list_item.LicenseStatus.LicenseType = LicenseType.Used;
+          license_list_item.LicenseStatus.LicenseType = LicenseType.NetworkLoanedOut;
         }
       }
 
@@ -131,11 +132,11 @@ namespace LicenseOptions
         {
           switch (license_list_item.LicenseStatus.LicenseType)
           {
-            case LicenseType.CheckedIn:
+            case LicenseType.NetworkCheckedOut:
               if (!LicenseUtils.CheckInLicense(license_list_item.LicenseStatus.ProductId))
                 continue;
 
-              license_list_item.LicenseStatus.LicenseType = LicenseType.Used;
+              license_list_item.LicenseStatus.LicenseType = LicenseType.NetworkLoanedOut;
               break;
           }
         }
@@ -155,11 +156,11 @@ namespace LicenseOptions
         {
           switch (license_list_item.LicenseStatus.LicenseType)
           {
-            case LicenseType.Used:
+            case LicenseType.NetworkLoanedOut:
               if (!LicenseUtils.CheckOutLicense(license_list_item.LicenseStatus.ProductId))
                 continue;
 
-              license_list_item.LicenseStatus.LicenseType = LicenseType.CheckedIn;
+              license_list_item.LicenseStatus.LicenseType = LicenseType.NetworkCheckedOut;
               break;
           }
         }
@@ -171,7 +172,7 @@ namespace LicenseOptions
     }
 
     /// <summary>
-    /// Changes the row state locally to Released; no LicenseUtils call is made, and standalone rows
+    /// Changes the row state locally to Network; no LicenseUtils call is made, and standalone rows
     /// are left alone.
     /// </summary>
     void OnClickNone(object sender, EventArgs e)
@@ -181,8 +182,8 @@ namespace LicenseOptions
         var license_list_item = item as LicenseListBoxItem;
         if (null != license_list_item)
         {
-          if (LicenseType.NoLicense != license_list_item.LicenseStatus.LicenseType)
-            license_list_item.LicenseStatus.LicenseType = LicenseType.Released;
+          if (LicenseType.Standalone != license_list_item.LicenseStatus.LicenseType)
+            license_list_item.LicenseStatus.LicenseType = LicenseType.Network;
         }          
       }
 

@@ -21,8 +21,17 @@ namespace LicenseOptions
 
     protected override void OptionsDialogPages(List<OptionsDialogPage> pages)
     {
-      // Only the WPF page is registered; LicenseOptionsDialogPage is not added here.
-      pages.Add(new LicenseOptionsWpfDialogPage());
+      // The WPF page, or the WinForms page where there is no WPF (Mono).
+      if (System.Type.GetType("Mono.Runtime") != null)
+        pages.Add(new LicenseOptionsDialogPage());
+      else
+        pages.Add(WpfPage());
+    }
+
+    [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+    static OptionsDialogPage WpfPage()
+    {
+      return new LicenseOptionsWpfDialogPage();
     }
   }
 }

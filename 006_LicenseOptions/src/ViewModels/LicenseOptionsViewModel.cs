@@ -104,19 +104,19 @@ namespace LicenseOptions.ViewModels
 
           switch (license.LicenseStatus.LicenseType)
           {
-            case Rhino.PlugIns.LicenseType.NoLicense:
+            case Rhino.PlugIns.LicenseType.Standalone:
               unlicensed = true;
               break;
-            case Rhino.PlugIns.LicenseType.CheckedIn:
+            case Rhino.PlugIns.LicenseType.NetworkCheckedOut:
               checked_in = true;
               break;
-            case Rhino.PlugIns.LicenseType.Used:
+            case Rhino.PlugIns.LicenseType.NetworkLoanedOut:
               checked_out = true;
               break;
           }
         }
 
-        // Convert requires exactly one selected license that is standalone or Used.
+        // Convert requires exactly one selected license that is standalone or NetworkLoanedOut.
         ConvertButtonIsEnabled = (selected.Count == 1) && (unlicensed || checked_out);
         CheckInButtonIsEnabled = checked_in;
         CheckOutButtonIsEnabled = checked_out;

@@ -42,9 +42,8 @@ namespace RhinoWindows.Converters
 				throw new Exception ("Value to convert is not a string.");
 			
 			double result;
-			// Parses with the current culture, while ConvertToString formats with the invariant
-			// culture.
-			if (double.TryParse (str, out result))
+			// Parses with the invariant culture, the one ConvertToString formats with.
+			if (double.TryParse (str, NumberStyles.Float, CultureInfo.InvariantCulture, out result))
 				return result;
 			
 			return Double.NaN;

@@ -8,6 +8,11 @@ namespace Rhino.UI
       return english;
     }
 
+    public static string LocalizeString(string english, object assemblyOrObject, int contextId)
+    {
+      return english;
+    }
+
     /// <summary>The form is already in English.</summary>
     public static void LocalizeForm(System.Windows.Forms.Control form)
     {
