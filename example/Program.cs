@@ -22,6 +22,9 @@ namespace Example
         case "export-xaml": return ExportXaml(rest);
         case "licenses": return Licenses();
         case "subnode": return SubNode();
+        case "splash": return Splash(false);
+        case "help": return Splash(true);
+        case "update-log": return UpdateLog();
         case "file-open": return FileOpen();
         case "file-save": return FileSave();
         case "autosave-recovery": return AutosaveRecovery(rest);
@@ -210,6 +213,71 @@ namespace Example
         Console.WriteLine("Slot {0}, checked {1}, amount {2}, varies {3}", control.ChildSlotName, control.IsChecked, control.AmountValue, control.Varies);
       };
       Application.Run(window);
+      return 0;
+    }
+
+    /// <summary>The host's main window, its files and folders, as the stand-in host holds them.</summary>
+    static Form HostMainWindow()
+    {
+      var main = new Form { Text = "Host", ClientSize = new System.Drawing.Size(900, 600) };
+      main.Show();
+      Rhino.RhinoApp.MainForm = main;
+      string examples = Path.GetDirectoryName(typeof(Program).Assembly.Location);
+      Rhino.ApplicationSettings.FileSettings.TemplateFolder = Path.Combine(examples, "templates");
+      Rhino.ApplicationSettings.FileSettings.TemplateFile = Path.Combine(examples, "templates", "Small Objects - Millimeters.3dm");
+      Rhino.ApplicationSettings.FileSettings.ExecutableFolder = Path.GetFullPath(Path.Combine(examples, "..", "..", "..", "stubs", "tools", "bin"));
+      Rhino.ApplicationSettings.FileSettings.RecentFiles.Clear();
+      Rhino.ApplicationSettings.FileSettings.RecentFiles.AddRange(Directory.GetFiles(Path.Combine(examples, "models"), "*.3dm"));
+      return main;
+    }
+
+    /// <summary>
+    /// splash: the host's start-up with the skin (main window, a splash thread running ShowSplash,
+    /// the progress calls, Initialized, HideSplash); help: ShowHelp.
+    /// </summary>
+    static int Splash(bool help)
+    {
+      Form main = HostMainWindow();
+      var skin = new RhinoSplash.RhinoSplashSkin();
+      if (help)
+      {
+        Rhino.RhinoApp.RaiseInitialized();
+        main.Shown += (s, e) => { skin.HostShowHelp(); main.Close(); };
+        Application.Run(main);
+        return 0;
+      }
+      var splash = new System.Threading.Thread(() => { skin.HostShowSplash(); Console.WriteLine("ShowSplash returned"); });
+      splash.SetApartmentState(System.Threading.ApartmentState.STA);
+      splash.Start();
+      var steps = new Action[]
+      {
+        () => skin.HostBeginLoadPlugIn("Example plug-in"),
+        () => skin.HostLicenseCheckCompleted(),
+        () => skin.HostEndLoadAtStartPlugIns(),
+        () => { Rhino.RhinoApp.RaiseInitialized(); skin.HostHideSplash(); Console.WriteLine("Host initialised"); },
+      };
+      int step = 0;
+      var timer = new Timer { Interval = 1500 };
+      timer.Tick += (s, e) =>
+      {
+        if (step < steps.Length)
+          steps[step++]();
+        else if (!splash.IsAlive)
+        {
+          timer.Stop();
+          Console.Write(Rhino.RhinoApp.CommandHistory);
+          main.Close();
+        }
+      };
+      timer.Start();
+      Application.Run(main);
+      return 0;
+    }
+
+    /// <summary>update-log: the update service's log viewer, as the host's Options would open it.</summary>
+    static int UpdateLog()
+    {
+      Application.Run(new RhinoSplash.OptionsLogForm());
       return 0;
     }
 

@@ -378,7 +378,7 @@ namespace RhinoSplash
     {
       // Leaves the license tab for the recent-files tab if a recent file exists, otherwise for the
       // new-file tab.
-      SplashController.SetActiveTab(SplashController.RecentFileExists ? Tabs.RECENT : Tabs.NEW);
+      SplashController.SetActiveTab(SplashController.RecentFileExists ? Tabs.Recent : Tabs.New);
     }
 
     protected override void Dispose(bool disposing)

@@ -1,6 +1,6 @@
 namespace RhinoSplash
 {
-  partial class OptionsLogForm
+  public partial class OptionsLogForm
   {
     private System.ComponentModel.IContainer components = null;
 
@@ -46,7 +46,6 @@ namespace RhinoSplash
       this.comboBox1.FormattingEnabled = true;
       this.comboBox1.Items.AddRange(new object[] {
             "Debug",
-            "Information",
             "Success",
             "Warning",
             "Error"});

@@ -4,7 +4,7 @@ using System.Windows.Forms;
 
 namespace RhinoSplash
 {
-  partial class OptionsLogForm : Form
+  public partial class OptionsLogForm : Form
   {
     /// <summary>
     /// The log filter; the viewer starts at Debug until a combo selection changes it.

@@ -29,6 +29,7 @@ namespace RhinoSplash
     private readonly Timer m_fade_timer;
     private bool m_fading_in;
     bool m_bLicenseIsInitialized;
+    bool m_bLicenseTabForced;
 
     /// <summary>
     /// Must match the DarkGray the designer gives m_txtLicenseInfo, since MouseLeave restores this
@@ -219,7 +220,7 @@ namespace RhinoSplash
       }
       catch
       {
-        label_copyright.Text = "2012";
+        label_copyright.Text = label_copyright.Text.Replace("[YEAR]", "2012");
       }
 
       SplashController.Data.UpdateIsAvailable += ShowUpdateAvailableUserInterface;
@@ -1094,9 +1095,12 @@ namespace RhinoSplash
         }
       }
 
-      // Is this an expired evaluation license?
-      if ((RhinoApp.InstallationType == Installation.Evaluation) || (RhinoApp.InstallationType == Installation.EvaluationTimed) || (RhinoApp.LicenseExpires == true))
+      // Is this an expired evaluation license? The License tab is chosen for it once, not on every paint.
+      if (!m_bLicenseTabForced && ((RhinoApp.InstallationType == Installation.Evaluation) || (RhinoApp.InstallationType == Installation.EvaluationTimed) || (RhinoApp.LicenseExpires == true)))
+      {
+        m_bLicenseTabForced = true;
         SetActiveTab(Tabs.License);
+      }
 
       m_txtLicenseInfo.Text = sb.ToString();
       Program.DebugTrace("View.Splash.RefreshLicenseDetailsPane() returning");

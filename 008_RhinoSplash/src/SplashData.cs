@@ -170,7 +170,7 @@ namespace RhinoSplash
     /// </summary>
     public ProductUpdateStatus GetUpdateStatus()
     {
-      Platform platform = Environment.Is64BitProcess ? Platform.x64 : Platform.x86;
+      Platform platform = Environment.Is64BitProcess ? Platform.Win64 : Platform.Win32;
       Edition edition = Edition.None;
 
       switch (Rhino.RhinoApp.InstallationType)
@@ -185,13 +185,13 @@ namespace RhinoSplash
         case Rhino.ApplicationSettings.Installation.NotForResale:
         case Rhino.ApplicationSettings.Installation.NotForResaleLab:
         case Rhino.ApplicationSettings.Installation.Corporate:
-          edition = Edition.ServiceRelease;
+          edition = Edition.Release;
           break;
         case Rhino.ApplicationSettings.Installation.Evaluation:
-          edition = Edition.ValuePack;
+          edition = Edition.Evaluation;
           break;
         case Rhino.ApplicationSettings.Installation.EvaluationTimed:
-          edition = Edition.WIS;
+          edition = Edition.EvaluationTimed;
           break;
       }
 
@@ -202,10 +202,10 @@ namespace RhinoSplash
       }
 
       System.Globalization.CultureInfo ci = new CultureInfo(AppearanceSettings.LanguageIdentifier);
-      StabilityLevel stability_level = StabilityLevel.Release;
+      StabilityLevel stability_level = StabilityLevel.Stable;
       
       // Opened read-only. A missing key, an empty value or an unparseable value keeps
-      // StabilityLevel.Release.
+      // StabilityLevel.Stable.
       RegistryKey key = Registry.CurrentUser.OpenSubKey(McNeelUpdateRegistryKey, false);
       try
       {

@@ -174,7 +174,7 @@ namespace RhinoSplash
 
     private void ThumbnailPanel_Paint(object sender, PaintEventArgs e)
     {
-      if (DesignMode)
+      if (DesignMode || m_bmp == null)
         return;
 
       // Everything is drawn into m_bmp first and copied to the screen in one DrawImage call.

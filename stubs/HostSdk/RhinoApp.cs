@@ -20,6 +20,63 @@ namespace Rhino
     /// <summary>The macro's words not yet taken by a prompt.</summary>
     internal static readonly Queue<string> ScriptInput = new Queue<string>();
 
+    /// <summary>The host's main window, set by the host part.</summary>
+    public static System.Windows.Forms.Form MainForm
+    {
+      get { return s_main; }
+      set { s_main = value; s_main_handle = value == null ? IntPtr.Zero : value.Handle; }
+    }
+    static System.Windows.Forms.Form s_main;
+    static IntPtr s_main_handle;
+
+    public static System.Windows.Forms.IWin32Window MainWindow() { return s_main; }
+    public static IntPtr MainWindowHandle() { return s_main_handle; }
+    public static System.Windows.Forms.Control MainApplicationWindow { get { return s_main; } }
+
+    /// <summary>Raised by the host part when start-up is done.</summary>
+    public static event EventHandler Initialized;
+    public static void RaiseInitialized() { Initialized?.Invoke(null, EventArgs.Empty); }
+
+    public static DateTime BuildDate { get { return new DateTime(2013, 12, 1); } }
+    public static string VersionControlRevision { get { return "0"; } }
+    public static int ExeServiceRelease { get { return 0; } }
+
+    /// <summary>Lets the host's message loop run.</summary>
+    public static void Wait() { System.Windows.Forms.Application.DoEvents(); }
+
+    /// <summary>Closes the host: its main window.</summary>
+    public static void Exit()
+    {
+      if (s_main != null && !s_main.IsDisposed)
+        s_main.BeginInvoke((Action)s_main.Close);
+    }
+
+    // The licence state: an evaluation that has not been validated, with no serial number.
+    public static ApplicationSettings.Installation InstallationType { get { return ApplicationSettings.Installation.Evaluation; } }
+    public static string SerialNumber { get { return string.Empty; } }
+    public static bool LicenseExpires { get { return false; } }
+    public static bool IsLicenseValidated { get { return false; } }
+    public static int ValidationGracePeriodDaysLeft { get { return 0; } }
+    public static int DaysUntilExpiration { get { return 0; } }
+    public static int LicenseSavesLeft { get { return 25; } }
+
+    public static bool IsInstallationCommercial(ApplicationSettings.Installation type)
+    {
+      return type == ApplicationSettings.Installation.Commercial || type == ApplicationSettings.Installation.Corporate;
+    }
+
+    public static bool IsInstallationBeta(ApplicationSettings.Installation type)
+    {
+      return type == ApplicationSettings.Installation.Beta || type == ApplicationSettings.Installation.BetaLab;
+    }
+
+    /// <summary>The licence server: always refuses.</summary>
+    public static bool AskUserForRhinoLicense(bool standalone, object parent)
+    {
+      WriteLine("Licence server refused the licence request");
+      return false;
+    }
+
     /// <summary>What was written to the command line.</summary>
     public static string CommandHistory { get { return s_history.ToString(); } }
 
@@ -53,7 +110,7 @@ namespace Rhino
       Commands.Command command = Commands.Command.Find(words[0]);
       if (command == null)
       {
-        WriteLine("Unknown command: " + words[0]);
+        WriteLine("Unknown command: " + script);
         return false;
       }
       Commands.Result rc = command.Run(RhinoDoc.ActiveDoc, Commands.RunMode.Scripted);

@@ -29,7 +29,7 @@ namespace Toolbars.Updates
             RhinoApp.InstallationType == Installation.BetaLab)
           return StabilityLevel.ReleaseCandidate;
 
-        return StabilityLevel.Released;
+        return StabilityLevel.Stable;
       }
     }
 
@@ -250,8 +250,8 @@ namespace Toolbars.Updates
     {
       var info = new RhinoVersionAndEdition();
       info.ID = new Guid("60515F84-8F7F-41da-801D-1C87E32F88F5");
-      info.Platform = Environment.Is64BitProcess ? Platform.x64 : Platform.x86;
-      info.Edition = Edition.Unknown;
+      info.Platform = Environment.Is64BitProcess ? Platform.Win64 : Platform.Win32;
+      info.Edition = Edition.None;
       info.Version = RhinoVersion;
 
       // Installation types without a case here leave Edition as Unknown, and the method then
@@ -260,7 +260,7 @@ namespace Toolbars.Updates
       {
         case Installation.Beta:
         case Installation.BetaLab:
-          info.Edition = Edition.EvaluationStandard;
+          info.Edition = Edition.WIP;
           break;
         case Installation.Commercial:
         case Installation.Educational:
@@ -268,17 +268,17 @@ namespace Toolbars.Updates
         case Installation.NotForResale:
         case Installation.NotForResaleLab:
         case Installation.Corporate:
-          info.Edition = Edition.RhinoStandard;
+          info.Edition = Edition.Release;
           break;
         case Installation.Evaluation:
-          info.Edition = Edition.EducationStandard;
+          info.Edition = Edition.Evaluation;
           break;
         case Installation.EvaluationTimed:
-          info.Edition = Edition.RhinoLite;
+          info.Edition = Edition.EvaluationTimed;
           break;
       }
 
-      if (info.Edition == Edition.Unknown)
+      if (info.Edition == Edition.None)
       {
         DebugTrace("IsUpdateAvaliableEx returning false; Edition == " + info.Edition.ToString());
         return null;
