@@ -7,5 +7,5 @@ export MONO_EVENTLOG_TYPE="local:$RUN_SCRATCH/eventlog"
 # the native render-kit stand-in (stubs/rdk, built by build.sh)
 export LD_LIBRARY_PATH="$(pwd)/stubs/rdk${LD_LIBRARY_PATH:+:$LD_LIBRARY_PATH}"
 # stand-ins of outside programs the code starts (stubs/tools): on the PATH, their requests logged
-export PATH="$(pwd)/stubs/tools/bin:$PATH"
+export PATH="$(pwd)/stubs/tools:$PATH"
 export STUB_TOOLS_LOG="$RUN_SCRATCH/stub-tools.log"

@@ -11,7 +11,7 @@ mono stubs/UpdateServer/bin/Debug/UpdateServer.exe "$UPDATE_SERVER_ROOT" 47806 >
 server=$!; trap 'kill $server 2>/dev/null' EXIT
 export http_proxy=http://127.0.0.1:47806
 runner=$(ls -d ~/.nuget/packages/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe)
-xvfb-run -a mono "$runner" tests/bin/Debug/Tests.dll -noshadow -parallel none -xml "$RUN_SCRATCH/results.xml" 2>&1 | tee "$RUN_SCRATCH/out.txt"
+timeout 1800 xvfb-run -a mono "$runner" tests/bin/Debug/Tests.dll -noshadow -parallel none -xml "$RUN_SCRATCH/results.xml" 2>&1 | tee "$RUN_SCRATCH/out.txt"
 python3 - "$RUN_SCRATCH/results.xml" <<'PY'
 import sys, xml.etree.ElementTree as ET
 try:

@@ -225,7 +225,7 @@ namespace Example
       string examples = Path.GetDirectoryName(typeof(Program).Assembly.Location);
       Rhino.ApplicationSettings.FileSettings.TemplateFolder = Path.Combine(examples, "templates");
       Rhino.ApplicationSettings.FileSettings.TemplateFile = Path.Combine(examples, "templates", "Small Objects - Millimeters.3dm");
-      Rhino.ApplicationSettings.FileSettings.ExecutableFolder = Path.GetFullPath(Path.Combine(examples, "..", "..", "..", "stubs", "tools", "bin"));
+      Rhino.ApplicationSettings.FileSettings.ExecutableFolder = Path.GetFullPath(Path.Combine(examples, "..", "..", "..", "stubs", "tools"));
       Rhino.ApplicationSettings.FileSettings.RecentFiles.Clear();
       Rhino.ApplicationSettings.FileSettings.RecentFiles.AddRange(Directory.GetFiles(Path.Combine(examples, "models"), "*.3dm"));
       return main;

@@ -61,7 +61,7 @@ namespace Tests
     public static void Serve(string url, string content)
     {
       var uri = new Uri(url);
-      string path = Path.Combine(ServerRoot, uri.Host, uri.AbsolutePath.TrimStart('/'));
+      string path = Path.Combine(ServerRoot, uri.Host, Uri.UnescapeDataString(uri.AbsolutePath).TrimStart('/'));
       Directory.CreateDirectory(Path.GetDirectoryName(path));
       File.WriteAllText(path, content);
     }

@@ -11,8 +11,10 @@ namespace DorriMex
 {
   /// <summary>
   /// The WCF service the clients reach. WCF makes one instance per session, so all state lives in
-  /// the running service, Program.Settings, ProductCollection and Globals.DownloadManager.
+  /// the running service, Program.Settings, ProductCollection and Globals.DownloadManager. Calls
+  /// run on WCF's threads, whatever thread opened the host.
   /// </summary>
+  [System.ServiceModel.ServiceBehavior(UseSynchronizationContext = false)]
   public class ClientService : IClientService
   {
     public string Echo(string message)

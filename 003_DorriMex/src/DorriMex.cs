@@ -44,6 +44,7 @@ namespace DorriMex
     private object m_locker = new object();
     bool m_inOnStop;
     bool m_inDownloadLoop;
+    bool m_restartRequested;
     /// <summary>
     /// Only stops the timer and raises the flag. A running pass notices the flag between products
     /// and returns.
@@ -185,13 +186,15 @@ namespace DorriMex
     #region DownloadLoop
 
     /// <summary>
-    /// Does nothing while a pass runs, because that pass restarts the timer itself. Starting a
+    /// While a pass runs, asks that pass to restart the timer when it ends. Starting a
     /// stopped timer resets the back-off to the minimum interval.
     /// </summary>
     public void StartDownloadLoop()
     {
       if (m_inDownloadLoop)
       {
+        // The running pass may have taken its product list before this call: it runs again.
+        m_restartRequested = true;
         Log.Debug("Service currently in download loop; StartDownloadLoop returning without starting timer.");
         return;
       }
@@ -230,6 +233,7 @@ namespace DorriMex
 
         Log.Debug("DownloadLoop Starting");
         m_inDownloadLoop = true;
+        m_restartRequested = false;
         m_download_timer.Stop();
 
         foreach (Product product in ProductCollection.UniqueProducts)
@@ -442,7 +446,7 @@ namespace DorriMex
       {
         // Cleared here as well, so an exception during the pass cannot lock out later passes.
         m_inDownloadLoop = false;
-        if (active)
+        if (active || m_restartRequested)
         {
           if (m_download_timer.Interval == 0)
           {

@@ -59,7 +59,7 @@ namespace DorriMex
   }
 
   /// <summary>
-  /// Downloads over HTTP (WebClient, honouring http_proxy) on worker threads. The states are kept in
+  /// Downloads over HTTP (honouring http_proxy), each on a worker thread of its own. The states are kept in
   /// DownloadCacheRoot\downloads.xml, so they survive a restart; a transfer that was running when
   /// the service stopped reads back as Cancelled.
   /// </summary>
@@ -161,7 +161,7 @@ namespace DorriMex
       state.DateLastUpated = DateTime.Now;
       Save();
       string remoteUrl = state.RemoteUrl, localPath = state.LocalPath;
-      ThreadPool.QueueUserWorkItem(_ => Transfer(remoteUrl, localPath, attempt));
+      new Thread(() => Transfer(remoteUrl, localPath, attempt)) { IsBackground = true }.Start();
     }
 
     void Transfer(string remoteUrl, string localPath, Guid attempt)
@@ -171,10 +171,18 @@ namespace DorriMex
       try
       {
         Directory.CreateDirectory(Path.GetDirectoryName(localPath));
-        using (var client = new WebClient())
+        using (WebResponse response = WebRequest.Create(remoteUrl).GetResponse())
+        using (Stream input = response.GetResponseStream())
+        using (Stream output = File.Create(part))
         {
-          client.DownloadProgressChanged += (s, e) => Progress(remoteUrl, localPath, attempt, e.BytesReceived, e.TotalBytesToReceive);
-          client.DownloadFileTaskAsync(remoteUrl, part).Wait();
+          var buffer = new byte[81920];
+          long received = 0;
+          for (int n; (n = input.Read(buffer, 0, buffer.Length)) > 0;)
+          {
+            output.Write(buffer, 0, n);
+            received += n;
+            Progress(remoteUrl, localPath, attempt, received, response.ContentLength);
+          }
         }
       }
       catch (Exception ex)

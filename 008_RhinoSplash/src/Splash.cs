@@ -478,6 +478,9 @@ namespace RhinoSplash
     private void Splash_FormClosed(object sender, FormClosedEventArgs e)
     {
       Program.DebugTrace("View.Splash.Splash_FormClosed called");
+      // The events are static: a closed splash must not be called on again.
+      SplashController.Data.UpdateIsAvailable -= ShowUpdateAvailableUserInterface;
+      SplashController.Commands.RhinoCommandEnqueued -= SplashController.DisableSplash;
       SplashController.DestroyView();
     }
 
