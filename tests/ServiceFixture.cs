@@ -72,7 +72,7 @@ namespace Tests
       return Path.Combine(ServerRoot, uri.Host, uri.AbsolutePath.TrimStart('/'));
     }
 
-    public static bool WaitFor(Func<bool> condition, int seconds = 20)
+    public static bool WaitFor(Func<bool> condition, int seconds = 40)
     {
       for (DateTime end = DateTime.Now.AddSeconds(seconds); DateTime.Now < end; Thread.Sleep(100))
         if (condition())

@@ -45,6 +45,7 @@ namespace DorriMex
     bool m_inOnStop;
     bool m_inDownloadLoop;
     bool m_restartRequested;
+    readonly object m_timerLocker = new object();
     /// <summary>
     /// Only stops the timer and raises the flag. A running pass notices the flag between products
     /// and returns.
@@ -191,18 +192,21 @@ namespace DorriMex
     /// </summary>
     public void StartDownloadLoop()
     {
-      if (m_inDownloadLoop)
+      lock (m_timerLocker)
       {
-        // The running pass may have taken its product list before this call: it runs again.
+        // A pass running now may have taken its product list before this call: it runs again.
         m_restartRequested = true;
-        Log.Debug("Service currently in download loop; StartDownloadLoop returning without starting timer.");
-        return;
-      }
+        if (m_inDownloadLoop)
+        {
+          Log.Debug("Service currently in download loop; StartDownloadLoop returning without starting timer.");
+          return;
+        }
 
-      if (!m_download_timer.Enabled)
-      {
-        m_download_timer.Interval = Program.Settings.MinimumActiveDownloadInterval.TotalMilliseconds;
-        m_download_timer.Start();
+        if (!m_download_timer.Enabled)
+        {
+          m_download_timer.Interval = Program.Settings.MinimumActiveDownloadInterval.TotalMilliseconds;
+          m_download_timer.Start();
+        }
       }
     }
 
@@ -446,6 +450,8 @@ namespace DorriMex
       {
         // Cleared here as well, so an exception during the pass cannot lock out later passes.
         m_inDownloadLoop = false;
+        // Decided under the lock StartDownloadLoop takes, so a start asked for meanwhile is not stopped here.
+        lock (m_timerLocker)
         if (active || m_restartRequested)
         {
           if (m_download_timer.Interval == 0)
