@@ -9,6 +9,7 @@ RUN_SCRATCH="$(mktemp -d)"; export RUN_SCRATCH
 export UPDATE_SERVER_ROOT="$RUN_SCRATCH/www"; mkdir -p "$UPDATE_SERVER_ROOT"
 mono stubs/UpdateServer/bin/Debug/UpdateServer.exe "$UPDATE_SERVER_ROOT" 47806 > "$RUN_SCRATCH/updateserver.log" 2>&1 &
 server=$!; trap 'kill $server 2>/dev/null' EXIT
+for i in $(seq 100); do (exec 3<>/dev/tcp/127.0.0.1/47806) 2>/dev/null && break; sleep 0.2; done
 export http_proxy=http://127.0.0.1:47806
 runner=$(ls -d ~/.nuget/packages/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe)
 timeout 1800 xvfb-run -a mono "$runner" tests/bin/Debug/Tests.dll -noshadow -parallel none -xml "$RUN_SCRATCH/results.xml" 2>&1 | tee "$RUN_SCRATCH/out.txt"

@@ -39,6 +39,7 @@ namespace Tests
               key.SetValue("DownloadCacheRoot", CacheRoot);
               key.SetValue("MinimumActiveDownloadInterval", "00:00:00.2");
               key.SetValue("MaximumActiveDownloadInterval", "00:00:00.8");
+              key.SetValue("DownloadRetryInterval", "00:00:01");
               key.SetValue("LogUploadInterval", "00:00:03");
             }
             s_service = DorriMex.Program.CreateService();
