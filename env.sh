@@ -9,3 +9,5 @@ export LD_LIBRARY_PATH="$(pwd)/stubs/rdk${LD_LIBRARY_PATH:+:$LD_LIBRARY_PATH}"
 # stand-ins of outside programs the code starts (stubs/tools): on the PATH, their requests logged
 export PATH="$(pwd)/stubs/tools:$PATH"
 export STUB_TOOLS_LOG="$RUN_SCRATCH/stub-tools.log"
+# per-user settings (the Python editor's recent files) kept in the scratch folder
+export XDG_CONFIG_HOME="$RUN_SCRATCH/config"

@@ -28,6 +28,8 @@ namespace Example
         case "file-open": return FileOpen();
         case "file-save": return FileSave();
         case "autosave-recovery": return AutosaveRecovery(rest);
+        case "python": return Python();
+        case "python-run": return PythonRun(rest[0]);
       }
       Console.Error.WriteLine("usage: Example.exe <subcommand> [arguments]; see README.md");
       return 2;
@@ -214,6 +216,26 @@ namespace Example
       };
       Application.Run(window);
       return 0;
+    }
+
+    /// <summary>python: the main window, the plug-in and its command, EditPythonScript run interactively.</summary>
+    static int Python()
+    {
+      Form main = HostMainWindow();
+      LoadPlugIn<RhinoDLR_Python.IronPythonPlugIn>();
+      Rhino.Commands.Command.Find("EditPythonScript").Run(Rhino.RhinoDoc.ActiveDoc, Rhino.Commands.RunMode.Interactive);
+      Application.Run(main);
+      return 0;
+    }
+
+    /// <summary>python-run &lt;file.py&gt;: the plug-in and its command loaded, the script run as a macro runs it.</summary>
+    static int PythonRun(string path)
+    {
+      LoadPlugIn<RhinoDLR_Python.IronPythonPlugIn>();
+      bool ok = Rhino.RhinoApp.RunScript("-_EditPythonScript Debugging=Off \"" + Path.GetFullPath(path) + "\"", false);
+      if (Application.OpenForms.Count > 0)
+        Application.Run(Application.OpenForms[0]);   // the error window, until it is closed
+      return ok ? 0 : 1;
     }
 
     /// <summary>The host's main window, its files and folders, as the stand-in host holds them.</summary>

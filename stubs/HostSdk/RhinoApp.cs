@@ -12,6 +12,7 @@ namespace Rhino
   {
     static RhinoDoc s_active = new RhinoDoc();
     public static RhinoDoc ActiveDoc { get { return s_active; } set { s_active = value; } }
+    public Display.ViewTable Views { get; } = new Display.ViewTable();
   }
 
   public static class RhinoApp
@@ -24,8 +25,17 @@ namespace Rhino
     public static System.Windows.Forms.Form MainForm
     {
       get { return s_main; }
-      set { s_main = value; s_main_handle = value == null ? IntPtr.Zero : value.Handle; }
+      set
+      {
+        s_main = value;
+        s_main_handle = value == null ? IntPtr.Zero : value.Handle;
+        if (value != null)
+          value.FormClosing += (s, e) => Closing?.Invoke(null, EventArgs.Empty);
+      }
     }
+
+    /// <summary>Raised when the main window closes.</summary>
+    public static event EventHandler Closing;
     static System.Windows.Forms.Form s_main;
     static IntPtr s_main_handle;
 
@@ -75,6 +85,35 @@ namespace Rhino
     {
       WriteLine("Licence server refused the licence request");
       return false;
+    }
+
+    static readonly Queue<string> s_keystrokes = new Queue<string>();
+
+    /// <summary>Types keys at the command line; with appendReturn they end the prompt waiting.</summary>
+    public static void SendKeystrokes(string characters, bool appendReturn)
+    {
+      lock (s_keystrokes)
+        s_keystrokes.Enqueue(characters);
+    }
+
+    /// <summary>
+    /// A prompt with no macro input left: lets the host's messages run until keys are sent,
+    /// or returns null (cancel) when the main window is gone.
+    /// </summary>
+    internal static string WaitForKeystrokes(string prompt)
+    {
+      if (prompt != null)
+        Write(prompt + " ");
+      while (true)
+      {
+        lock (s_keystrokes)
+          if (s_keystrokes.Count > 0)
+            return s_keystrokes.Dequeue();
+        if (s_main == null || s_main.IsDisposed)
+          return null;
+        System.Windows.Forms.Application.DoEvents();
+        System.Threading.Thread.Sleep(10);
+      }
     }
 
     /// <summary>What was written to the command line.</summary>

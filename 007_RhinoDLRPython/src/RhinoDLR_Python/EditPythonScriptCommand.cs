@@ -5,6 +5,7 @@ using Rhino.UI;
 using Rhino.Input;
 using Rhino.Input.Custom;
 using Rhino.Runtime;
+using RhinoSplash;
 using IronPython.Runtime;
 using IronPython.Runtime.Types;
 using Microsoft.Scripting.Actions;

@@ -87,7 +87,7 @@ namespace RhinoDLR_Python
                     result = null;
                 }
                 
-                List list = result as List;
+                PythonList list = result as PythonList;
                 if (list != null && list.Count > 0)
                 {
                     rc = new List<string>();
@@ -101,7 +101,7 @@ namespace RhinoDLR_Python
                         // kept.
                         if (s == "__all__")
                         {
-                            List all = m_intellisense_scope.EvaluateExpression(modulename + ".__all__") as List;
+                            PythonList all = m_intellisense_scope.EvaluateExpression(modulename + ".__all__") as PythonList;
                             if (all != null)
                             {
                                 rc = new List<string>(all.Count);
@@ -185,7 +185,7 @@ namespace RhinoDLR_Python
                 m_intellisense_scope.ExecuteScript(statements + "\n_evalresult_ = " + evalItem);
                 object eval_result = m_intellisense_scope.GetVariable("_evalresult_");
 
-                PythonModule module = eval_result as PythonModule;
+                IronPython.Runtime.PythonModule module = eval_result as IronPython.Runtime.PythonModule;
                 NamespaceTracker nstracker = eval_result as NamespaceTracker;
 
                 // Three cases: a Python module, a CLR namespace, or anything else (enum types
@@ -194,7 +194,7 @@ namespace RhinoDLR_Python
                 {
                     List<string> submodules = new List<string>();
                     PythonDictionary dct = module.Get__dict__();
-                    List list = dct.items();
+                    var list = new List<object>(dct.items());
                     for (int i = 0; i < list.Count; i++)
                     {
                         PythonTuple tup = list[i] as PythonTuple;
@@ -206,7 +206,7 @@ namespace RhinoDLR_Python
                                 object item = tup[1];
                                 // Nested modules and types are hidden from a module's listing.
                                 // Plain values get image 3 and functions image 4.
-                                if (item is PythonModule)
+                                if (item is IronPython.Runtime.PythonModule)
                                     submodules.Add(s);
                                 else if (!(item is NamespaceTracker) && !(item is PythonType))
                                 {
@@ -280,7 +280,7 @@ namespace RhinoDLR_Python
                     if (!enum_found)
                     {
                         object eval_result1 = m_intellisense_scope.EvaluateExpression("dir(" + evalItem + ")");
-                        List pylist = eval_result1 as List;
+                        PythonList pylist = eval_result1 as PythonList;
                         if (pylist != null)
                         {
                             for (int i = 0; i < pylist.Count; i++)

@@ -4,6 +4,7 @@ using System.IO;
 using System.Threading;
 using Microsoft.Scripting;
 using Microsoft.Scripting.Hosting.Shell;
+using Style = Microsoft.Scripting.Hosting.Shell.Style;
 using Microsoft.Scripting.Utils;
 
 using Rhino;

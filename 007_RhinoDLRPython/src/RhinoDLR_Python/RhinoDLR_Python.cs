@@ -74,10 +74,10 @@ namespace RhinoDLR_Python
 
     void BuildFunction(PythonFunction func, ModuleItem parent)
     {
-      string path = $"{parent.Path}.{func.func_name}";
+      string path = $"{parent.Path}.{func.__name__}";
       var item = new ModuleItem
       {
-        Name = func.func_name,
+        Name = func.__name__,
         Path = path,
         Type = ModuleItemType.Function,
         Parent = parent,
@@ -337,7 +337,7 @@ namespace RhinoDLR_Python
           type_str = $"dir({module_name})";
 
         module_import_result = m_scope.EvaluateExpression(type_str);
-        var content_list = module_import_result as List;
+        var content_list = module_import_result as PythonList;
         if (content_list != null)
         {
           for (int j = 0; j < content_list.Count; j++)

@@ -3,6 +3,10 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 
+// The host part (example/) and the tests run commands as the host does, interactively too.
+[assembly: System.Runtime.CompilerServices.InternalsVisibleTo("Example")]
+[assembly: System.Runtime.CompilerServices.InternalsVisibleTo("Tests")]
+
 namespace Rhino.Commands
 {
   public enum Result { Success, Cancel, Nothing, Failure, UnknownCommand, CancelModelessDialog, ExitRhino }

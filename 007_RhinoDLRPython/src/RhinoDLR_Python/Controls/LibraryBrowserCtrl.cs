@@ -426,7 +426,7 @@ namespace RhinoDLR_Python.Controls
       // 
       // m_images_icons
       // 
-      this.m_images_icons.ImageStream = ((System.Windows.Forms.ImageListStreamer)(resources.GetObject("m_images_icons.ImageStream")));
+      for (int i = 0; i < 10; i++) this.m_images_icons.Images.Add((System.Drawing.Image)resources.GetObject("m_images_icons.Image" + i));
       this.m_images_icons.TransparentColor = System.Drawing.Color.Transparent;
       this.m_images_icons.Images.SetKeyName(0, "python_package.ico");
       this.m_images_icons.Images.SetKeyName(1, "assembly_icon.png");

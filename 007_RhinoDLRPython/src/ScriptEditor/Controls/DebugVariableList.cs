@@ -394,8 +394,8 @@ namespace ScriptEditor.Controls {
 
       // Keys and values are fetched as two lists and paired by index, which assumes both come back
       // in the same order.
-      List keys = pydict.keys();
-      List vals = pydict.values();
+      var keys = new List<object>(pydict.keys());
+      var vals = new List<object>(pydict.values());
       for (int index = 0; index < keys.Count; index++) {
         string sKey = keys[index].ToString();
 
@@ -629,7 +629,7 @@ namespace ScriptEditor.Controls {
       // 
       // iconDataType
       // 
-      this.iconDataType.ImageStream = ((System.Windows.Forms.ImageListStreamer)(resources.GetObject("iconDataType.ImageStream")));
+      for (int i = 0; i < 5; i++) this.iconDataType.Images.Add((System.Drawing.Image)resources.GetObject("iconDataType.Image" + i));
       this.iconDataType.TransparentColor = System.Drawing.Color.Magenta;
       this.iconDataType.Images.SetKeyName(0, "LocalVariable.png");
       this.iconDataType.Images.SetKeyName(1, "UnknownVariable2.png");
