@@ -1,6 +1,8 @@
 using System;
 using System.IO;
 
+[assembly: System.Runtime.CompilerServices.InternalsVisibleTo("Tests")]
+
 namespace RhinoDLR_Python
 {
   /// <summary>The plug-in object the host creates when it loads the plug-in.</summary>
