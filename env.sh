@@ -1,5 +1,9 @@
 # The environment of every run (tests, README commands); source it: . ./env.sh
 export MONO_IOMAP=all
+# Mono's thread pool starts with one running worker per core and grows slowly while busy; its
+# net.tcp transport keeps workers blocked and its HttpWebRequest needs two at once, so downloads
+# could hang beside the update service's WCF host.
+export MONO_THREADS_PER_CPU=16
 export RUN_SCRATCH="${RUN_SCRATCH:-$(pwd)/.scratch}"
 mkdir -p "$RUN_SCRATCH/registry" "$RUN_SCRATCH/eventlog"
 export MONO_REGISTRY_PATH="$RUN_SCRATCH/registry"

@@ -100,7 +100,7 @@ namespace ScriptEditor.Controls
           for (int i = 0; i < n; i++)
           {
             EditorTabPage p = m_editor_panel.Controls[i] as EditorTabPage;
-            if (p != null && p.DocumentId==Documents.ActiveDocument.Id)
+            if (p != null && Documents.ActiveDocument != null && p.DocumentId==Documents.ActiveDocument.Id)
             {
               ret = p;
               break;
@@ -127,7 +127,7 @@ namespace ScriptEditor.Controls
           for (int i = 0; i < n; i++)
           {
             EditorTabPage p = m_editor_panel.Controls[i] as EditorTabPage;
-            if (p != null && p.DocumentId == Documents.ActiveDocument.Id)
+            if (p != null && Documents.ActiveDocument != null && p.DocumentId == Documents.ActiveDocument.Id)
             {
               ret = i;
               break;
@@ -237,7 +237,7 @@ namespace ScriptEditor.Controls
     protected override void OnPaint(PaintEventArgs e)
     {
       Brush b = new SolidBrush(BackColor);
-      e.Graphics.FillRectangle(b, Bounds);
+      e.Graphics.FillRectangle(b, ClientRectangle);
       b.Dispose();
 
       e.Graphics.SmoothingMode = SmoothingMode.HighQuality;
@@ -448,7 +448,7 @@ namespace ScriptEditor.Controls
       if (m_tabs != null)
       {
         // Callers supply only x. The y is fixed for the hit test.
-        Point pt = new Point(iXOnClient, Top + Height / 2);
+        Point pt = new Point(iXOnClient, Height / 2);
         foreach (TabItem t in m_tabs)
         {
           if (t.m_tab_rectangle.Contains(pt))
