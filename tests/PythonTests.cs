@@ -2,10 +2,16 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
+using ICSharpCode.TextEditor;
+using ICSharpCode.TextEditor.Gui.CompletionWindow;
 using Rhino;
 using RhinoDLR_Python;
 using RhinoDLR_Python.Controls;
+using ScriptEditor.Controls;
+using ScriptEditor.Forms;
+using ScriptEditor.Model;
 using Xunit;
 
 namespace Tests
@@ -27,7 +33,7 @@ namespace Tests
 
     static Form MainWindow()
     {
-      var main = new Form { Text = "Host" };
+      var main = new Form { Text = "Host " + Guid.NewGuid() };
       main.Show();
       RhinoApp.MainForm = main;
       return main;
@@ -135,6 +141,279 @@ namespace Tests
       Assert.False(intellisense.Evaluate("", "undefined_thing", out names, out images));
 
       Assert.Contains("Writes a message to the command line.", intellisense.EvaluateHelp("import rhinoscriptsyntax", "rhinoscriptsyntax.Prompt"));
+    }
+  
+    /// <summary>As the host runs the command typed at its command line: interactively.</summary>
+    static ScriptForm Interactive()
+    {
+      PlugIn();
+      Assert.Equal(Rhino.Commands.Result.Success, Rhino.Commands.Command.Find("EditPythonScript").Run(RhinoDoc.ActiveDoc, Rhino.Commands.RunMode.Interactive));
+      return Application.OpenForms.OfType<ScriptForm>().Single(f => f.Visible);
+    }
+
+    static void Menu(Form form, string top, string item)
+    {
+      var menu = (ToolStripMenuItem)form.MainMenuStrip.Items.Cast<ToolStripItem>().Single(i => i.Text == top);
+      menu.DropDownItems.Cast<ToolStripItem>().Single(i => i.Text == item).PerformClick();
+    }
+
+    static void Answer(Func<Form, bool> dialog, Action<Form> act, Action show)
+    {
+      Ui.WhileShown(dialog, act, () => { show(); return 0; });
+    }
+
+    static void SaveAs(Form dialog, string file)
+    {
+      Ui.Find<ComboBox>(dialog, c => c.DropDownStyle == ComboBoxStyle.DropDown).Text = file;
+      Ui.Find<Button>(dialog, b => b.Text.Replace("&", "") == "Save").PerformClick();
+    }
+
+    static string Output(ScriptForm editor, string pane = "m_output")
+    {
+      return ((TextBox)typeof(ScriptForm).GetField(pane, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(editor)).Text;
+    }
+
+    static EditorTabPage Page(ScriptForm editor)
+    {
+      return Ui.Find<FileTabControl>(editor, t => true).SelectedTab;
+    }
+
+    /// <summary>Closes the editor, its scripts unmodified, and the host.</summary>
+    static void CloseHost(Form main)
+    {
+      foreach (ScriptDocument doc in Documents.OpenDocuments)
+        doc.Modified = false;
+      foreach (ScriptForm editor in Application.OpenForms.OfType<ScriptForm>().ToArray())
+        editor.Close();
+      main.Close();
+      Pump(() => main.IsDisposed, 5);
+    }
+
+    [Fact]
+    public void EditorOpensOverTheMainWindowAndComesBack()
+    {
+      Form main = MainWindow();
+      ScriptForm editor = Interactive();
+      Assert.Equal(main.Text, editor.Owner.Text);
+      Assert.Equal(1, Documents.DocumentCount);
+      editor.Hide();
+      Assert.Same(editor, Interactive());
+      editor.Close();
+      Assert.NotSame(editor, Interactive());
+      CloseHost(main);
+    }
+
+    [Fact]
+    public void ScriptsAreCreatedSavedClosedAndReopenedFromTheRecentFiles()
+    {
+      Form main = MainWindow();
+      ScriptForm editor = Interactive();
+      string folder = Path.Combine(Path.GetTempPath(), "scripts-" + Guid.NewGuid().ToString("N"));
+      Directory.CreateDirectory(folder);
+      string first = Path.Combine(folder, "first.py"), second = Path.Combine(folder, "second.py");
+
+      Answer(f => f is FileNewForm, f => ((Button)f.AcceptButton).PerformClick(), () => Menu(editor, "File", "New"));
+      Assert.Equal(2, Documents.DocumentCount);
+      ScriptDocument doc = Documents.ActiveDocument;
+      Assert.Equal(doc.Id, Page(editor).DocumentId);
+      Page(editor).ActiveTextAreaControl.TextArea.InsertString("print('saved')\n");
+      Assert.True(doc.Modified);
+
+      Answer(f => f.GetType().FullName.Contains("CommonDialog"), f => SaveAs(f, first), () => Menu(editor, "File", "Save"));
+      Assert.Equal(first, doc.FullPath);
+      Assert.Equal("first.py", doc.DisplayName);
+      Assert.False(doc.Modified);
+      Assert.Equal("print('saved')\n", File.ReadAllText(first));
+      Answer(f => f.GetType().FullName.Contains("CommonDialog"), f => SaveAs(f, second), () => Menu(editor, "File", "Save As..."));
+      Assert.Equal(second, doc.FullPath);
+      Assert.True(File.Exists(second));
+
+      // Closing a modified script asks; "No" closes it unsaved.
+      Page(editor).ActiveTextAreaControl.TextArea.InsertString("# not kept\n");
+      Answer(f => f.GetType().Name == "MessageBoxForm", f => Ui.Find<Button>(f, b => b.Text.Replace("&", "") == "No").PerformClick(), () => Menu(editor, "File", "Close"));
+      Assert.Equal(Guid.Empty, Documents.FindScript(second));
+      Assert.Equal(1, Documents.DocumentCount);
+      Assert.Equal("print('saved')\n", File.ReadAllText(second));
+
+      var file = (ToolStripMenuItem)editor.MainMenuStrip.Items[0];
+      var recent = (ToolStripMenuItem)file.DropDownItems.Cast<ToolStripItem>().Single(i => i.Text == "Recent Files");
+      file.ShowDropDown();
+      recent.ShowDropDown();
+      Assert.Equal(new[] { "1 second.py", "2 first.py" }, recent.DropDownItems.Cast<ToolStripItem>().Skip(2).Take(2).Select(i => i.Text));
+      recent.DropDownItems[2].PerformClick();
+      file.HideDropDown();
+      Assert.Equal(Documents.FindScript(second), Page(editor).DocumentId);
+      Assert.Equal("print('saved')\n", Page(editor).Document.TextContent);
+      CloseHost(main);
+    }
+
+    [Fact]
+    public void RunWritesOutputAndErrorsToThePane()
+    {
+      Form main = MainWindow();
+      ScriptForm editor = Interactive();
+      Page(editor).Document.TextContent = "print('from the editor')\n";
+      Menu(editor, "Run", "Run");
+      Assert.Contains("from the editor", Output(editor));
+      Page(editor).Document.TextContent = "x = 1\nx / 0\n";
+      Menu(editor, "Run", "Run");
+      Assert.Contains("ZeroDivisionError", Output(editor));
+      Assert.DoesNotContain("from the editor", Output(editor));
+      CloseHost(main);
+    }
+
+    static void Key(TextArea area, char key)
+    {
+      typeof(Control).GetMethod("OnKeyPress", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(area, new object[] { new KeyPressEventArgs(key) });
+    }
+
+    /// <summary>Types the key that opens the completion list and picks the entry.</summary>
+    static string[] Complete(TextArea area, char key, string pick)
+    {
+      Key(area, key);
+      CodeCompletionWindow window = Application.OpenForms.OfType<CodeCompletionWindow>().Single();
+      string[] offered = window.List.Items.Cast<string>().ToArray();
+      window.List.SelectedItem = pick;
+      window.ProcessKey('\n');
+      return offered;
+    }
+
+    [Fact]
+    public void EditorCompletesIndentsAndFolds()
+    {
+      Form main = MainWindow();
+      ScriptForm editor = Interactive();
+      TextArea area = Page(editor).ActiveTextAreaControl.TextArea;
+      area.InsertString("import");
+      Assert.Contains("rhinoscriptsyntax", Complete(area, ' ', "rhinoscriptsyntax"));
+      area.InsertString(" as rs\nfrom rhinoscriptsyntax import");
+      Assert.Contains("Command", Complete(area, ' ', "Prompt"));
+      area.InsertString("\nrs");
+      Assert.Contains("Prompt", Complete(area, '.', "Command"));
+      Assert.Equal("import rhinoscriptsyntax as rs\nfrom rhinoscriptsyntax import Prompt\nrs.Command", area.Document.TextContent);
+
+      // Identifier keys narrow the list; another key inserts the choice and itself.
+      area.InsertString("\nrs");
+      Key(area, '.');
+      CodeCompletionWindow window = Application.OpenForms.OfType<CodeCompletionWindow>().Single();
+      window.ProcessKey('P');
+      Assert.Equal(new[] { "Prompt" }, window.List.Items.Cast<string>());
+      window.ProcessKey('(');
+      Assert.EndsWith("\nrs.Prompt(", area.Document.TextContent);
+
+      area.Document.TextContent = "class C:";
+      area.Caret.Position = new TextLocation(8, 0);
+      typeof(Control).GetMethod("OnKeyDown", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(area, new object[] { new KeyEventArgs(Keys.Enter) });
+      Assert.Equal("class C:\n    ", area.Document.TextContent);
+      Assert.Equal(4, area.Caret.Column);
+      area.InsertString("def f(self):\n        return 1\nx = C()\n");
+      var folds = area.Document.FoldingManager.FoldMarker;
+      Assert.Equal(new[] { "def f(self)::1-2", "class C::0-2" }, folds.Select(f => f.FoldText + ":" + f.StartLine + "-" + f.EndLine));
+      CloseHost(main);
+    }
+
+    [Fact]
+    public void EditorShowsLibraryHelpAndTheHostsClosingAsksToSave()
+    {
+      Form main = MainWindow();
+      ScriptForm editor = Interactive();
+      TreeView tree = Ui.Find<TreeView>(editor, t => true);
+      Node(tree.Nodes, "rhinoscriptsyntax").Expand();
+      Pump(() => !Node(tree.Nodes, "rhinoscriptsyntax").Nodes[0].Text.StartsWith("Loading"));
+      tree.SelectedNode = Node(tree.Nodes, "rhinoscriptsyntax", "application", "Command");
+      Assert.StartsWith("Runs a command as if typed at the command line.", Output(editor, "m_help"));
+
+      Page(editor).Document.TextContent = "print('unsaved')";
+      string[] listed = null;
+      Answer(f => f is SaveModifiedFilesDialog, f =>
+      {
+        listed = Ui.Find<CheckedListBox>(f, l => true).Items.Cast<string>().ToArray();
+        Ui.Find<Button>(f, b => b.Text == "Don't Save").PerformClick();
+      }, () => main.Close());
+      Assert.Equal(new[] { "~untitled.py" }, listed);
+      Pump(() => main.IsDisposed, 5);
+      Assert.True(main.IsDisposed);
+      editor.Close();   // the same scripts: not asked again
+      Assert.Equal(0, Documents.DocumentCount);
+    }
+  
+    /// <summary>
+    /// Runs the menu command while a timer answers each stop of the debugger as the user would:
+    /// step(line, locals) names the button to click. Returns the stops' lines.
+    /// </summary>
+    static List<int> WhileDebugging(Action run, Func<int, string[], string> step)
+    {
+      var lines = new List<int>();
+      var timer = new Timer { Interval = 100 };
+      timer.Tick += (s, e) =>
+      {
+        DebuggerForm dialog = Application.OpenForms.OfType<DebuggerForm>().SingleOrDefault(f => f.Visible);
+        if (dialog == null)
+          return;
+        var source = (TextEditorControl)typeof(DebuggerForm).GetField("m_text_editor", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(dialog);
+        int line = source.ActiveTextAreaControl.Caret.Line + 1;
+        lines.Add(line);
+        string[] locals = Ui.Find<TreeView>(dialog, t => true).Nodes.Cast<TreeNode>().Select(n => n.Text).OrderBy(n => n).ToArray();
+        string button = lines.Count > 20 ? "m_tsbStop" : step(line, locals);
+        // Stopped while the user acts, so the host's message pump runs dry and sees the keystroke.
+        timer.Stop();
+        Ui.Find<ToolStrip>(dialog, t => true).Items[button].PerformClick();
+        timer.Start();
+      };
+      timer.Start();
+      try
+      {
+        run();
+      }
+      finally
+      {
+        timer.Dispose();
+      }
+      return lines;
+    }
+
+    [Fact]
+    public void DebuggerStopsAtBreakpointsStepsContinuesAndStops()
+    {
+      Form main = MainWindow();
+      ScriptForm editor = Interactive();
+      EditorTabPage page = Page(editor);
+      page.Document.TextContent = "def f(a):\n    b = a * 2\n    return b\nx = 1\ny = f(x)\nz = y + 1\nprint('done', z)\n";
+      page.ToggleBreakpoint(4);
+      Assert.Equal(new[] { 5 }, Documents.ActiveDocument.GetBreakPointLines());
+      var locals = new List<string>();
+      string[] steps = { "m_tsbStepInto", "m_tsbStepOver", "m_tsbStepOut", "m_tsbStepOver", "m_tsbContinue" };
+      List<int> lines = WhileDebugging(() => Menu(editor, "Run", "Debug"), (line, names) =>
+      {
+        locals.Add(string.Join(",", names.Where(n => n.Length == 1)));
+        return steps[locals.Count - 1];
+      });
+      Assert.Equal(new[] { 5, 2, 3, 6, 7 }, lines);
+      Assert.Equal(new[] { "f,x", "a,b", "a,b", "f,x,y", "f,x,y,z" }, locals);   // a function's frame lists b before it is set
+      Assert.Contains("done 3", Output(editor));
+      Assert.True(page.Document.ReadOnly == false);
+
+      lines = WhileDebugging(() => Menu(editor, "Run", "Debug"), (line, names) => "m_tsbStop");
+      Assert.Equal(new[] { 5 }, lines);
+      Assert.DoesNotContain("done", Output(editor));
+      Form stopped = Application.OpenForms.Cast<Form>().Single(f => f.GetType().FullName == "RhinoSplash.ExceptionForm");
+      Assert.Contains("Break Python Script", Ui.Find<TextBox>(stopped, t => true).Text);
+      stopped.Close();
+      CloseHost(main);
+    }
+
+    [Fact]
+    public void RunWithoutDebuggingDoesNotStopAfterAFailedDebuggedRun()
+    {
+      Form main = MainWindow();
+      ScriptForm editor = Interactive();
+      Page(editor).Document.TextContent = "x = 1\nraise ValueError('bad value')\n";
+      Page(editor).ToggleBreakpoint(1);
+      Assert.Equal(new[] { 2 }, WhileDebugging(() => Menu(editor, "Run", "Debug"), (line, names) => "m_tsbContinue"));
+      Assert.Contains("bad value", Output(editor));
+      Assert.Empty(WhileDebugging(() => Menu(editor, "Run", "Run"), (line, names) => "m_tsbContinue"));
+      Assert.Contains("bad value", Output(editor));
+      CloseHost(main);
     }
   }
 }

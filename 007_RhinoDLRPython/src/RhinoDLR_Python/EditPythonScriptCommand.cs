@@ -99,9 +99,6 @@ namespace RhinoDLR_Python
             m_scriptscope.ExecuteFile(filename);
           else
             m_scriptscope.ExecuteScript(statements);
-
-          if (use_debugger)
-            IronPythonPlugIn.thePlugIn.Debugger.SetupDebugging(null, false);
         }
         catch (IronPython.Runtime.Exceptions.SystemExitException)
         {
@@ -126,6 +123,9 @@ namespace RhinoDLR_Python
         }
         finally
         {
+          // Also after an error or a Stop, so a later run without debugging does not stop.
+          if (use_debugger)
+            IronPythonPlugIn.thePlugIn.Debugger.SetupDebugging(null, false);
           RhinoPython.Host.OnEndScript();
         }
         if (m_RunScriptForm != null)

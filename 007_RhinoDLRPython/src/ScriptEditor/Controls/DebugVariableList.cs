@@ -272,6 +272,10 @@ namespace ScriptEditor.Controls {
 
                       pos++;
                     }
+                    else {
+                      // A '{' with no '}' after it is shown as it is.
+                      break;
+                    }
                   }
                 }
               }

@@ -386,7 +386,6 @@ namespace ScriptEditor.Forms
       this.SizeGripStyle = System.Windows.Forms.SizeGripStyle.Hide;
       this.Text = "Script Debug";
       this.FormClosing += new System.Windows.Forms.FormClosingEventHandler(this.DebuggerForm_FormClosing);
-      this.PreviewKeyDown += new System.Windows.Forms.PreviewKeyDownEventHandler(this.DebuggerForm_PreviewKeyDown);
       this.KeyDown += new System.Windows.Forms.KeyEventHandler(this.DebuggerForm_KeyDown);
       m_toolstrip.ResumeLayout(false);
       m_toolstrip.PerformLayout();
