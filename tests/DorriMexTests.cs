@@ -84,6 +84,21 @@ namespace Tests
     }
 
     [Fact]
+    public void ProductWithoutAnInstalledVersionGetsTheUpdate()
+    {
+      // The splash registers no version when the host's file has none: the pass must not end there.
+      Guid id = Guid.NewGuid();
+      string installer = "http://downloads.example/" + id + "/setup.msi";
+      ServiceFixture.Serve(FeedUrl(id), "<ProductVersionDescription><Version>5.2.0.0</Version><DownloadUrl>" + installer + "</DownloadUrl></ProductVersionDescription>");
+      ServiceFixture.Serve(installer, "installer bytes");
+      using (var channel = ServiceFixture.Connect())
+      {
+        channel.RegisterProduct(CallerId.ForCurrentUser(), id, null, Platform.Win64, Edition.Release, Locale, StabilityLevel.Stable);
+        Assert.True(ServiceFixture.WaitFor(() => channel.GetUpdateStatus(CallerId.ForCurrentUser(), id, null, Platform.Win64, Edition.Release, Locale, StabilityLevel.Stable).IsUpdateAvailable));
+      }
+    }
+
+    [Fact]
     public void CurrentVersionAndMissingFeedLeaveNoUpdate()
     {
       Guid current = Guid.NewGuid(), missing = Guid.NewGuid();

@@ -353,7 +353,9 @@ namespace DorriMex
           {
             // Current version is less than what's available - e.g. if installed version is 1.4 and available version is 1.5.
             // or current version is rolled-back - e.g. installed version is 1.5 and available version is 1.4 and Rollback is true in product description.
-            if (product.InstalledVersion < version_info.Version || version_info.Rollback)
+            // A client that knows no installed version (null) gets the available one; comparing
+            // null would throw and end the pass for every product.
+            if (product.InstalledVersion == null || product.InstalledVersion < version_info.Version || version_info.Rollback)
             {
               DownloadState product_download_state = DownloadManager.GetDownloadState(version_info.DownloadUrl, target_product_download_file_path);
               bool extract = false;
