@@ -415,5 +415,23 @@ namespace Tests
       Assert.Contains("bad value", Output(editor));
       CloseHost(main);
     }
+  
+    [System.Diagnostics.DebuggerDisplay("Label {Name}")]
+    public class Labelled
+    {
+      public string Name = "open{brace";
+    }
+
+    [Fact]
+    public void LocalsShowADebuggerDisplayWithAnUnclosedBrace()
+    {
+      Type node_type = typeof(DebugVariableList).GetNestedType("ValueNode", BindingFlags.NonPublic);
+      object node = node_type.GetMethod("CreateNodeHelper").Invoke(null, new object[] { "label", new Labelled(), true });
+      string text = null;
+      var worker = new System.Threading.Thread(() => text = (string)node_type.GetProperty("ValueString").GetValue(node)) { IsBackground = true };
+      worker.Start();
+      Assert.True(worker.Join(5000), "the value text never came");
+      Assert.Equal("Label open{brace", text);
+    }
   }
 }
