@@ -19,6 +19,14 @@ namespace Tests
       return "http://store.vendor.example/updates/" + id + "/release/win64/en-us/stable/feed.xml";
     }
 
+    /// <summary>The product's feed naming the version, and its installer, on the stand-in server.</summary>
+    static void ServeUpdate(Guid id, string version)
+    {
+      string installer = "http://downloads.example/" + id + "/setup.msi";
+      ServiceFixture.Serve(FeedUrl(id), "<ProductVersionDescription><Version>" + version + "</Version><DownloadUrl>" + installer + "</DownloadUrl></ProductVersionDescription>");
+      ServiceFixture.Serve(installer, "installer bytes");
+    }
+
     static void Register(ClientChannel channel, Guid id)
     {
       channel.RegisterProduct(CallerId.ForCurrentUser(), id, Installed, Platform.Win64, Edition.Release, Locale, StabilityLevel.Stable);
@@ -68,9 +76,7 @@ namespace Tests
     public void RegisteredProductIsDownloadedUntilItsUpdateIsAvailable()
     {
       Guid id = Guid.NewGuid();
-      string installer = "http://downloads.example/" + id + "/setup.msi";
-      ServiceFixture.Serve(FeedUrl(id), "<ProductVersionDescription><Version>5.1.2.3</Version><DownloadUrl>" + installer + "</DownloadUrl></ProductVersionDescription>");
-      ServiceFixture.Serve(installer, "installer bytes");
+      ServeUpdate(id, "5.1.2.3");
       using (var channel = ServiceFixture.Connect())
       {
         Assert.Equal("NotChecked", Status(channel, id).LastCheckResult);
@@ -88,9 +94,7 @@ namespace Tests
     {
       // The splash registers no version when the host's file has none: the pass must not end there.
       Guid id = Guid.NewGuid();
-      string installer = "http://downloads.example/" + id + "/setup.msi";
-      ServiceFixture.Serve(FeedUrl(id), "<ProductVersionDescription><Version>5.2.0.0</Version><DownloadUrl>" + installer + "</DownloadUrl></ProductVersionDescription>");
-      ServiceFixture.Serve(installer, "installer bytes");
+      ServeUpdate(id, "5.2.0.0");
       using (var channel = ServiceFixture.Connect())
       {
         channel.RegisterProduct(CallerId.ForCurrentUser(), id, null, Platform.Win64, Edition.Release, Locale, StabilityLevel.Stable);

@@ -24,7 +24,6 @@ namespace RhinoDLR_Python
       Document.FormattingStrategy = new PythonFormattingStrategy();
       Document.FoldingManager.FoldingStrategy = new PythonFoldingStrategy();
       Document.TextContent = document.Text;
-      Document.FoldingManager.UpdateFoldings(FileName, null);
       Document.DocumentChanged += (s, e) =>
       {
         document.Text = Document.TextContent;
