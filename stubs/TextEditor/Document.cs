@@ -166,7 +166,6 @@ namespace ICSharpCode.TextEditor.Document
     LineSegment GetLineSegment(int line);
     string GetText(LineSegment segment);
     string GetText(int offset, int length);
-    void Insert(int offset, string text);
     void Replace(int offset, int length, string text);
     TextLocation OffsetToPosition(int offset);
     int PositionToOffset(TextLocation position);
@@ -210,7 +209,6 @@ namespace ICSharpCode.TextEditor.Document
 
     public string GetText(LineSegment segment) { return m_text.Substring(segment.Offset, segment.Length); }
     public string GetText(int offset, int length) { return m_text.Substring(offset, length); }
-    public void Insert(int offset, string text) { Replace(offset, 0, text); }
 
     public void Replace(int offset, int length, string text)
     {
