@@ -29,7 +29,8 @@ namespace Example
         case "file-save": return FileSave();
         case "autosave-recovery": return AutosaveRecovery(rest);
         case "python": return Python();
-        case "python-run": return PythonRun(rest[0]);
+        case "python-run": if (rest.Length > 0) return PythonRun(rest[0]); break;
+        case "command": if (rest.Length > 0) return CommandLine(rest); break;
       }
       Console.Error.WriteLine("usage: Example.exe <subcommand> [arguments]; see README.md");
       return 2;
@@ -93,7 +94,7 @@ namespace Example
             continue;
           if (typeof(T).IsAssignableFrom(type))
             plugin = (T)Activator.CreateInstance(type);
-          else if (typeof(Rhino.Commands.Command).IsAssignableFrom(type) || typeof(RMA.Rhino.MRhinoTestCommand).IsAssignableFrom(type))
+          else if (typeof(Rhino.Commands.Command).IsAssignableFrom(type))
             Activator.CreateInstance(type);
         }
         catch (TypeLoadException)
@@ -110,8 +111,7 @@ namespace Example
     /// </summary>
     static int ExportXaml(string[] args)
     {
-      var plugin = LoadPlugIn<export_xaml.export_xamlPlugIn>();
-      plugin.OnLoadPlugIn();
+      var plugin = LoadExportPlugIn();
       RMA.Rhino.MRhinoDoc doc = ReadObj(args[0]);
       RMA.Rhino.RhUtil.RhinoApp().m_active_doc = doc;
       var options = new RMA.Rhino.IRhinoFileWriteOptions();
@@ -123,7 +123,50 @@ namespace Example
         Rhino.RhinoApp.RunScript("-_Export " + string.Join(" ", args.Skip(2).Where(a => a.Contains("="))) + " _Enter", true);
       int rc = plugin.WriteFile(args[1], 0, ref doc, ref options);
       Console.WriteLine(rc == 1 ? "Exported " + args[1] : "Export failed");
+      SaveProfile(plugin);
       return rc == 1 ? 0 : 1;
+    }
+
+    /// <summary>The export plug-in loaded as the host loads it: its options read from its profile.</summary>
+    static export_xaml.export_xamlPlugIn LoadExportPlugIn()
+    {
+      var plugin = LoadPlugIn<export_xaml.export_xamlPlugIn>();
+      plugin.OnLoadPlugIn();
+      var profile = new RMA.Rhino.MRhinoProfileContext();
+      plugin.LoadProfile(plugin.PlugInName(), ref profile);
+      return plugin;
+    }
+
+    /// <summary>As the host does when the plug-in's work is done: its options kept in its profile.</summary>
+    static void SaveProfile(RMA.Rhino.MRhinoPlugIn plugin)
+    {
+      var profile = new RMA.Rhino.MRhinoProfileContext();
+      plugin.SaveProfile(plugin.PlugInName(), ref profile);
+    }
+
+    /// <summary>
+    /// command &lt;macro…&gt;: the host's command line. The hosted plug-ins and their commands are
+    /// loaded, the macro runs, and each further line of standard input goes to the waiting prompt
+    /// (the end of the input cancels it); then the command's result is printed.
+    /// </summary>
+    static int CommandLine(string[] macro)
+    {
+      HostMainWindow();
+      var export = LoadExportPlugIn();
+      LoadPlugIn<RhinoDLR_Python.IronPythonPlugIn>();
+      var input = new System.Threading.Thread(() =>
+      {
+        string line;
+        while ((line = Console.ReadLine()) != null)
+          Rhino.RhinoApp.SendKeystrokes(line, true);
+        Rhino.RhinoApp.SendKeystrokes("_Cancel", true);
+      }) { IsBackground = true };
+      input.Start();
+      bool ok = Rhino.RhinoApp.RunScript(string.Join(" ", macro.Select(w => w.Contains(' ') ? "\"" + w + "\"" : w)), true);
+      Console.WriteLine();
+      Console.WriteLine("{0}: {1}", macro[0], ok ? Rhino.RhinoApp.LastCommandResult.ToString() : "not run");
+      SaveProfile(export);
+      return ok ? 0 : 1;
     }
 
     static RMA.Rhino.MRhinoDoc ReadObj(string path)
@@ -132,7 +175,7 @@ namespace Example
       var points = new List<RMA.OpenNURBS.On3dPoint>();
       var normals = new List<RMA.OpenNURBS.On3dVector>();
       RMA.OpenNURBS.OnMesh mesh = null;
-      var map = new Dictionary<int, int>();
+      var map = new Dictionary<string, int>();   // a corner's vertex and normal: its index in the mesh
       foreach (string line in File.ReadAllLines(path))
       {
         string[] w = line.Split(new[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries);
@@ -142,7 +185,7 @@ namespace Example
         {
           mesh = new RMA.OpenNURBS.OnMesh();
           map.Clear();
-          doc.AddObject(new RMA.Rhino.MRhinoObject(mesh, new RMA.OpenNURBS.On3dmObjectAttributes { m_name = w[0] == "o" && w.Length > 1 ? w[1] : null }));
+          doc.AddObject(new RMA.Rhino.MRhinoObject(mesh, new RMA.OpenNURBS.On3dmObjectAttributes { m_name = w[0] == "o" && w.Length > 1 ? line.Trim().Substring(1).Trim() : null }));
         }
         else if (w[0] == "v") points.Add(new RMA.OpenNURBS.On3dPoint(n[0], n[1], n[2]));
         else if (w[0] == "vn") normals.Add(new RMA.OpenNURBS.On3dVector(n[0], n[1], n[2]));
@@ -154,9 +197,10 @@ namespace Example
           {
             string[] c = corners[Math.Min(i, corners.Length - 1)];
             int v = int.Parse(c[0]) - 1;
-            if (!map.TryGetValue(v, out int local))
+            string corner = c[0] + "/" + (c.Length > 2 ? c[2] : string.Empty);
+            if (!map.TryGetValue(corner, out int local))
             {
-              local = map[v] = mesh.m_V.Count;
+              local = map[corner] = mesh.m_V.Count;
               mesh.m_V.Add(points[v]);
               if (c.Length > 2 && c[2].Length > 0) mesh.m_N.Add(normals[int.Parse(c[2]) - 1]);
             }

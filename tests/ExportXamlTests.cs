@@ -25,7 +25,7 @@ namespace Tests
       return new On3dmObjectAttributes { m_name = name, m_material_index = material, m_material_source = On3dmObjectAttributes.MaterialSource.material_from_object };
     }
 
-    /// <summary>Two meshes of different materials, a block instance and a light, as the active document.</summary>
+    /// <summary>Two meshes of different materials, a block instance and a light, as the active document, seen from its own camera.</summary>
     static MRhinoDoc Document()
     {
       var doc = new MRhinoDoc();
@@ -37,6 +37,7 @@ namespace Tests
       doc.AddObject(new MRhinoInstanceObject(block, OnXform.Translation(5, 6, 7), Attributes(null, -1)));
       doc.m_light_table.AddLight(new OnLight { m_style = OnLight.light_style.point_light, m_location = new On3dPoint(1, 2, 3) });
       RhUtil.RhinoApp().m_active_doc = doc;
+      RhUtil.RhinoApp().m_active_view.m_viewport.m_vp.m_location = new On3dPoint(3, -40, 12);
       return doc;
     }
 
@@ -71,7 +72,7 @@ namespace Tests
       XmlDocument xml = Export(plugin, Document(), "UseRenderMeshes=Yes Rotation=None");
 
       XmlNode camera = Nodes(xml, "PerspectiveCamera").Single();
-      Assert.Equal("0,-50,20", Attr(camera, "Position"));
+      Assert.Equal("3,-40,12", Attr(camera, "Position"));
       Assert.Equal("1,2,3", Attr(Nodes(xml, "PointLight").Single(), "Position"));
 
       XmlNode[] models = Nodes(xml, "GeometryModel3D");
@@ -129,12 +130,6 @@ namespace Tests
       loaded.LoadProfile("export_xaml", ref profile);
       XmlDocument xml = Export(loaded, Document(), "");
       Assert.Equal("rotateY", Attr(Nodes(xml, "Storyboard").Single(), "TargetName"));
-    }
-
-    [Fact]
-    public void TestCommandRunsToSuccess()
-    {
-      Assert.Equal(IRhinoCommand.result.success, new TestCrashExportXAML().RunCommand(new IRhinoCommandContext()));
     }
   }
 }

@@ -136,6 +136,9 @@ namespace Rhino
     /// registered command runs in scripted mode; the host's own commands are not in the stand-in:
     /// their name goes to the history and the rest waits for the prompts the host part asks.
     /// </summary>
+    /// <summary>What the command that RunScript ran last returned.</summary>
+    internal static Commands.Result LastCommandResult { get; private set; }
+
     public static bool RunScript(string script, bool echo)
     {
       var words = Regex.Matches(script, "\"[^\"]*\"|\\S+").Cast<Match>().Select(m => m.Value.Trim('"')).ToList();
@@ -152,9 +155,9 @@ namespace Rhino
         WriteLine("Unknown command: " + script);
         return false;
       }
-      Commands.Result rc = command.Run(RhinoDoc.ActiveDoc, Commands.RunMode.Scripted);
+      LastCommandResult = command.Run(RhinoDoc.ActiveDoc, Commands.RunMode.Scripted);
       ScriptInput.Clear();
-      return rc == Commands.Result.Success;
+      return LastCommandResult == Commands.Result.Success;
     }
   }
 }

@@ -5,6 +5,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
+using Microsoft.Win32;
 using RMA.OpenNURBS;
 
 namespace RMA.Rhino
@@ -16,16 +17,25 @@ namespace RMA.Rhino
 
   public class IRhinoCommandContext
   {
-    public MRhinoDoc m_doc;
   }
 
-  /// <summary>A test command; the host creates one of every such class in a plug-in assembly.</summary>
-  public abstract class MRhinoTestCommand
+  /// <summary>
+  /// A test command; the host creates one of every such class in a plug-in assembly, and it
+  /// registers itself at the host's command line like the newer SDK's commands.
+  /// </summary>
+  public abstract class MRhinoTestCommand : global::Rhino.Commands.Command
   {
     public bool UseExceptionHandling { get; set; }
     public abstract Guid CommandUUID();
     public abstract string EnglishCommandName();
     public abstract IRhinoCommand.result RunCommand(IRhinoCommandContext context);
+
+    public override string EnglishName { get { return EnglishCommandName(); } }
+
+    protected override global::Rhino.Commands.Result RunCommand(global::Rhino.RhinoDoc doc, global::Rhino.Commands.RunMode mode)
+    {
+      return (global::Rhino.Commands.Result)RunCommand(new IRhinoCommandContext());
+    }
   }
 
   public class MRhinoMeshDensity
@@ -34,15 +44,30 @@ namespace RMA.Rhino
     public int m_vertical = 1;
   }
 
-  /// <summary>The plug-in's settings section, keyed by section and entry.</summary>
+  /// <summary>
+  /// The plug-ins' settings, kept between runs in the user's registry (under Mono, the files of
+  /// MONO_REGISTRY_PATH), a key for each section.
+  /// </summary>
   public class MRhinoProfileContext
   {
-    readonly Dictionary<string, string> m_values = new Dictionary<string, string>();
+    const string Root = @"Software\TelteRa\Rhinoceros\5.0x64\Profile\";
+
+    static string Load(string section, string entry)
+    {
+      using (RegistryKey key = Registry.CurrentUser.OpenSubKey(Root + section))
+        return key == null ? null : key.GetValue(entry) as string;
+    }
+
+    static void Save(string section, string entry, object value)
+    {
+      using (RegistryKey key = Registry.CurrentUser.CreateSubKey(Root + section))
+        key.SetValue(entry, value.ToString());
+    }
 
     public bool LoadProfileBool(string section, string entry, ref bool value)
     {
-      string text;
-      if (!m_values.TryGetValue(section + "\\" + entry, out text))
+      string text = Load(section, entry);
+      if (text == null)
         return false;
       value = bool.Parse(text);
       return true;
@@ -50,15 +75,15 @@ namespace RMA.Rhino
 
     public bool LoadProfileInt(string section, string entry, ref int value)
     {
-      string text;
-      if (!m_values.TryGetValue(section + "\\" + entry, out text))
+      string text = Load(section, entry);
+      if (text == null)
         return false;
       value = int.Parse(text);
       return true;
     }
 
-    public void SaveProfileBool(string section, string entry, bool value) { m_values[section + "\\" + entry] = value.ToString(); }
-    public void SaveProfileInt(string section, string entry, int value) { m_values[section + "\\" + entry] = value.ToString(); }
+    public void SaveProfileBool(string section, string entry, bool value) { Save(section, entry, value); }
+    public void SaveProfileInt(string section, string entry, int value) { Save(section, entry, value); }
   }
 
   public class MRhinoFileType

@@ -54,7 +54,10 @@ namespace Rhino.Input.Custom
       if (text == null || string.Equals(text, "_Cancel", StringComparison.OrdinalIgnoreCase))
         return m_result = GetResult.Cancel;
       if (text.Length == 0 || string.Equals(text, "_Enter", StringComparison.OrdinalIgnoreCase))
+      {
+        m_string = string.Empty;
         return m_result = m_accept_nothing ? GetResult.Nothing : GetResult.Cancel;
+      }
       string name = text.Split('=')[0].TrimStart('_', '-');
       CommandLineOption option = literal ? null : m_options.FirstOrDefault(o => string.Equals(o.EnglishName, name, StringComparison.OrdinalIgnoreCase));
       if (option != null)
