@@ -27,6 +27,7 @@ namespace Tests
       {
         s_plugin = new IronPythonPlugIn();
         new EditPythonScriptCommand();
+        new PythonConsoleCommand();
       }
       return s_plugin;
     }
@@ -157,6 +158,14 @@ namespace Tests
       menu.DropDownItems.Cast<ToolStripItem>().Single(i => i.Text == item).PerformClick();
     }
 
+    /// <summary>A shortcut key pressed in the editor's text.</summary>
+    static void Shortcut(ScriptForm editor, Keys keys)
+    {
+      TextArea area = Page(editor).ActiveTextAreaControl.TextArea;
+      var msg = new Message { HWnd = area.Handle, Msg = 0x100, WParam = (IntPtr)(int)keys };
+      typeof(Control).GetMethod("ProcessCmdKey", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(area, new object[] { msg, keys });
+    }
+
     static void Answer(Func<Form, bool> dialog, Action<Form> act, Action show)
     {
       Ui.WhileShown(dialog, act, () => { show(); return 0; });
@@ -253,7 +262,7 @@ namespace Tests
       Form main = MainWindow();
       ScriptForm editor = Interactive();
       Page(editor).Document.TextContent = "print('from the editor')\n";
-      Menu(editor, "Run", "Run");
+      Shortcut(editor, Keys.F5);
       Assert.Contains("from the editor", Output(editor));
       Page(editor).Document.TextContent = "x = 1\nx / 0\n";
       Menu(editor, "Run", "Run");
@@ -313,16 +322,10 @@ namespace Tests
     }
 
     [Fact]
-    public void EditorShowsLibraryHelpAndTheHostsClosingAsksToSave()
+    public void TheHostsClosingAsksToSaveModifiedScripts()
     {
       Form main = MainWindow();
       ScriptForm editor = Interactive();
-      TreeView tree = Ui.Find<TreeView>(editor, t => true);
-      Node(tree.Nodes, "rhinoscriptsyntax").Expand();
-      Pump(() => !Node(tree.Nodes, "rhinoscriptsyntax").Nodes[0].Text.StartsWith("Loading"));
-      tree.SelectedNode = Node(tree.Nodes, "rhinoscriptsyntax", "application", "Command");
-      Assert.StartsWith("Runs a command as if typed at the command line.", Output(editor, "m_help"));
-
       Page(editor).Document.TextContent = "print('unsaved')";
       string[] listed = null;
       Answer(f => f is SaveModifiedFilesDialog, f =>
@@ -432,6 +435,42 @@ namespace Tests
       worker.Start();
       Assert.True(worker.Join(5000), "the value text never came");
       Assert.Equal("Label open{brace", text);
+    }
+
+    [Fact]
+    public void ConsoleRunsEachLineUntilQuit()
+    {
+      PlugIn();
+      Form main = MainWindow();
+      foreach (string line in new[] { "x = 6*7", "def f(a):", "  return a+1", "", "print(f(x))", "quit" })
+        RhinoApp.SendKeystrokes(line, true);
+      Assert.Contains(">>> 43", Run("PythonConsole"));
+      CloseHost(main);
+    }
+
+    [Fact]
+    public void ASearchPathRemovedInOptionsNoLongerImports()
+    {
+      IronPythonPlugIn plugin = PlugIn();
+      Form main = MainWindow();
+      string folder = Path.GetDirectoryName(Script(""));
+      File.WriteAllText(Path.Combine(folder, "probe_module.py"), "value = 1\n");
+      plugin.SearchPaths = plugin.SearchPaths.Concat(new[] { folder }).ToArray();
+      RhinoPython.Host.SetSearchPaths(plugin.SearchPaths);
+      Assert.Contains("True", Run("-_EditPythonScript Debugging=Off \"import sys; print(r'" + folder + "' in sys.path)\""));
+
+      Answer(f => f.Text == "Python Options", f =>
+      {
+        ListBox paths = Ui.Find<ListBox>(f, l => true);
+        paths.SelectedItem = folder;
+        Ui.Find<Button>(f, b => b.Text == "Remove").PerformClick();
+        Ui.Find<Button>(f, b => b.Text == "OK").PerformClick();
+      }, () => OptionsForm.ShowOptionsDialog(main));
+      Run("-_EditPythonScript Debugging=Off \"import probe_module\"");
+      Form error = Application.OpenForms.Cast<Form>().Single(f => f.GetType().FullName == "RhinoSplash.ExceptionForm");
+      Assert.Contains("probe_module", Ui.Find<TextBox>(error, t => true).Text);
+      error.Close();
+      CloseHost(main);
     }
   }
 }

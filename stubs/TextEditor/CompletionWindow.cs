@@ -68,7 +68,7 @@ namespace ICSharpCode.TextEditor.Gui.CompletionWindow
       Controls.Add(List);
       Filter();
       List.KeyPress += (s, e) => { e.Handled = true; ProcessKey(e.KeyChar); };
-      List.KeyDown += (s, e) => { if (e.KeyCode == Keys.Escape) Close(); else if (e.KeyCode == Keys.Enter) { e.Handled = true; Insert('\n'); } };
+      List.KeyDown += (s, e) => { if (e.KeyCode == Keys.Escape) { Close(); m_area.Focus(); } else if (e.KeyCode == Keys.Enter) { e.Handled = true; Insert('\n'); } };
       List.DoubleClick += (s, e) => Insert('\0');
       Deactivate += (s, e) => Close();
     }

@@ -44,7 +44,7 @@ namespace RhinoDLR_Python
         if (rc == DialogResult.OK)
         {
           IronPythonPlugIn.thePlugIn.SearchPaths = form.m_paths.Items.Cast<string>().ToArray();
-          RhinoPython.Host.AddSearchPaths(IronPythonPlugIn.thePlugIn.SearchPaths);
+          RhinoPython.Host.SetSearchPaths(IronPythonPlugIn.thePlugIn.SearchPaths);
         }
         return rc;
       }

@@ -32,11 +32,11 @@ namespace RhinoDLR_Python
       ShowInTaskbar = false;
 
       var file = new ToolStripMenuItem("File");
-      file.DropDownItems.Add(new ToolStripMenuItem("New", null, (s, e) => Documents.NewDocument(FileNewForm.ShowFileNewDialog), Keys.Control | Keys.N));
-      file.DropDownItems.Add(new ToolStripMenuItem("Open...", null, (s, e) => OpenWithDialog(), Keys.Control | Keys.O));
-      file.DropDownItems.Add(new ToolStripMenuItem("Save", null, (s, e) => Documents.SaveDocument(Documents.ActiveDocumentId, false), Keys.Control | Keys.S));
+      file.DropDownItems.Add(new ToolStripMenuItem("New", null, (s, e) => Documents.NewDocument(FileNewForm.ShowFileNewDialog)) { ShortcutKeys = Keys.Control | Keys.N });
+      file.DropDownItems.Add(new ToolStripMenuItem("Open...", null, (s, e) => OpenWithDialog()) { ShortcutKeys = Keys.Control | Keys.O });
+      file.DropDownItems.Add(new ToolStripMenuItem("Save", null, (s, e) => Documents.SaveDocument(Documents.ActiveDocumentId, false)) { ShortcutKeys = Keys.Control | Keys.S });
       file.DropDownItems.Add(new ToolStripMenuItem("Save As...", null, (s, e) => Documents.SaveDocument(Documents.ActiveDocumentId, true)));
-      file.DropDownItems.Add(new ToolStripMenuItem("Close", null, (s, e) => Documents.ScriptCloseEventHelper(Documents.ActiveDocumentId), Keys.Control | Keys.W));
+      file.DropDownItems.Add(new ToolStripMenuItem("Close", null, (s, e) => Documents.ScriptCloseEventHelper(Documents.ActiveDocumentId)) { ShortcutKeys = Keys.Control | Keys.W });
       file.DropDownItems.Add(m_recent);
       file.DropDownItems.Add(new ToolStripMenuItem("Options...", null, (s, e) => OptionsForm.ShowOptionsDialog(this)));
       // MRUFileServer keeps the first two entries of the list.
@@ -44,8 +44,8 @@ namespace RhinoDLR_Python
       m_recent.DropDownItems.Add(new ToolStripSeparator());
       m_recent.DropDownOpening += (s, e) => MRUFileServer.BuildMRUMenuItems(m_recent, 9);
       var run = new ToolStripMenuItem("Run");
-      run.DropDownItems.Add(new ToolStripMenuItem("Run", null, (s, e) => RunActiveScript(false), Keys.F5));
-      run.DropDownItems.Add(new ToolStripMenuItem("Debug", null, (s, e) => RunActiveScript(true), Keys.Control | Keys.F5));
+      run.DropDownItems.Add(new ToolStripMenuItem("Run", null, (s, e) => RunActiveScript(false)) { ShortcutKeys = Keys.F5 });
+      run.DropDownItems.Add(new ToolStripMenuItem("Debug", null, (s, e) => RunActiveScript(true)) { ShortcutKeys = Keys.Control | Keys.F5 });
       var menu = new MenuStrip();
       menu.Items.AddRange(new ToolStripItem[] { file, run });
 

@@ -19,6 +19,7 @@ namespace RhinoPython
     static readonly object m_lock = new object();
     static ScriptEngine m_engine;
     static int m_running_scripts;
+    static int m_engine_path_count;
 
     public static ScriptEngine Engine
     {
@@ -33,6 +34,7 @@ namespace RhinoPython
             // IronPython 3 prints to the stream given here, not to a TextWriter.
             engine.Runtime.IO.SetOutput(new OutputStream(), Encoding.UTF8);
             engine.Runtime.IO.SetErrorOutput(new OutputStream(), Encoding.UTF8);
+            m_engine_path_count = engine.GetSearchPaths().Count;
             m_engine = engine;
           }
           return m_engine;
@@ -47,12 +49,12 @@ namespace RhinoPython
 
     public static void OnEndScript() { m_running_scripts = Math.Max(0, m_running_scripts - 1); }
 
-    /// <summary>Adds folders to the engine's module search path, each once.</summary>
-    public static void AddSearchPaths(IEnumerable<string> paths)
+    /// <summary>The engine's module search path: its own folders, then these, each once.</summary>
+    public static void SetSearchPaths(IEnumerable<string> paths)
     {
       lock (m_lock)
       {
-        var current = Engine.GetSearchPaths().ToList();
+        var current = Engine.GetSearchPaths().Take(m_engine_path_count).ToList();
         foreach (string path in paths ?? Enumerable.Empty<string>())
           if (!string.IsNullOrEmpty(path) && !current.Contains(path))
             current.Add(path);
@@ -115,7 +117,7 @@ namespace RhinoPython
 
     public void SetSearchPaths(IEnumerable<string> paths)
     {
-      Host.AddSearchPaths(paths);
+      Host.SetSearchPaths(paths);
     }
 
     public void SetupScriptContext(RhinoDoc doc)
@@ -155,7 +157,8 @@ namespace RhinoPython
       return m_scope.GetVariable(name);
     }
 
-    object Run(Func<object> execute)
+    /// <summary>Runs the code with this scope receiving what Python prints on this thread.</summary>
+    internal object Run(Func<object> execute)
     {
       PythonScriptScope previous = m_running;
       m_running = this;
