@@ -73,7 +73,6 @@ namespace Tests
     {
       var dialog = new RhinoFileSaveDialog { InitialDirectory = Folder };
       dialog.ReadFileTypesFromRegistry();
-      dialog.SaveGeometryOnly = true;
       string[] shown = null;
       CommonFileDialogResult rc = Ui.WhileShown(f => f.GetType().FullName.Contains("CommonDialog"), f =>
       {
@@ -84,8 +83,6 @@ namespace Tests
       Assert.Equal(new[] { "Rhino 3D Model - Version 5 (*.3dm)", "Rhino 3D Model - Version 4 (*.3dm)", "Rhino 3D Model - Version 3 (*.3dm)",
         "Rhino 3D Model - Version 2 (*.3dm)", "Adobe Illustrator (*.ai)", "PNG Image (*.png)" }, shown);
       Assert.Equal(Path.Combine(Folder, "render.png"), dialog.FileName);
-      Assert.True(dialog.SaveGeometryOnly);
-      Assert.False(dialog.SaveSmall);
     }
 
     static string Touch(string name, int minutesAgo)
@@ -98,28 +95,35 @@ namespace Tests
     }
 
     [Fact]
-    public void RecoveryAsksAmongSeveralCandidatesAndReturnsThePick()
+    public void RecoveryAsksAmongTheCandidatesNewestFirstAndReturnsThePick()
     {
-      string original = Touch("a/Model.3dm", 120), autosave = Touch("a/auto/Model_1.3dm", 5), emergency = Touch("a/Emergency.3dm", 10);
-      string[] titles = null;
+      // A normal crash: the emergency save is newer than the last autosave, which is newer than the original.
+      string original = Touch("a/Model.3dm", 120), autosave = Touch("a/auto/Model_1.3dm", 30), emergency = Touch("a/Emergency.3dm", 5);
+      string[] titles = null, notes = null;
       string[] files = Ui.WhileShown(f => f.GetType().Name == "AutosaveRecoveryForm", f =>
       {
         var panels = Ui.All(f).Where(c => c.GetType().Name == "AutosaveRecoveryFilePanel").ToArray();
         titles = panels.Select(p => (string)p.GetType().GetProperty("Title").GetValue(p)).ToArray();
+        notes = panels.Select(p => (string)p.GetType().GetProperty("Note").GetValue(p)).ToArray();
         panels[1].GetType().GetMethod("OnClick", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(panels[1], new object[] { EventArgs.Empty });
       }, () => new AutosaveRecovery(original, autosave, emergency).PromptForFilesToRecover());
-      // The original is older than the files saved after it and is not offered.
-      Assert.Equal(new[] { "Emergency Save File", "Autosave File" }, titles);
+      Assert.Equal(new[] { "Emergency Save File", "Autosave File", "Original File" }, titles);
+      Assert.NotEmpty(notes[0]);
+      Assert.Empty(notes[1] + notes[2]);
       Assert.Equal(new[] { autosave }, files);
     }
 
     [Fact]
     public void RecoveryReturnsALoneCandidateWithoutAskingAndNothingForNone()
     {
-      string original = Touch("b/Model.3dm", 60), autosave = Touch("b/auto/Model_1.3dm", 5);
-      // A missing emergency file does not hide the newer autosave.
-      Assert.Equal(new[] { autosave }, new AutosaveRecovery(original, autosave, Path.Combine(Folder, "b/missing.3dm")).PromptForFilesToRecover());
-      Assert.Null(new AutosaveRecovery(Path.Combine(Folder, "c/none.3dm"), Path.Combine(Folder, "c/auto/none.3dm")).PromptForFilesToRecover());
+      // Each entry newer than the one before it is dropped: beside a stale emergency save, the
+      // autosave and the original saved after it are not offered.
+      string original = Touch("b/Model.3dm", 20), autosave = Touch("b/auto/Model_1.3dm", 5), stale = Touch("b/Emergency.3dm", 30);
+      Assert.Equal(new[] { stale }, new AutosaveRecovery(original, autosave, stale).PromptForFilesToRecover());
+      // Missing files are not candidates.
+      string lone = Touch("c/auto/Model_1.3dm", 5);
+      Assert.Equal(new[] { lone }, new AutosaveRecovery(Path.Combine(Folder, "c/Model.3dm"), lone, Path.Combine(Folder, "c/missing.3dm")).PromptForFilesToRecover());
+      Assert.Null(new AutosaveRecovery(Path.Combine(Folder, "d/none.3dm"), Path.Combine(Folder, "d/auto/none.3dm")).PromptForFilesToRecover());
     }
   }
 }

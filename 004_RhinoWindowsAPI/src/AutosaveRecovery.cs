@@ -38,16 +38,17 @@ namespace Rhino.WindowsAPI
       if (c1.FileInfo != null && c1.FileInfo.Exists)
         list.Add(c1);
 
-      // Drops each entry that is older than the newest one kept before it. Example: emergency
-      // 10:00, autosave 10:05, original 9:00 keeps emergency and autosave.
-      DateTime newest = DateTime.MinValue;
-      for (int i = 0; i < list.Count; i++)
+      // Drops each entry that is newer than the one before it, so the kept entries never rise in
+      // write time. Example: emergency 10:00, autosave 10:05, original 9:00 keeps emergency and
+      // original.
+      for (int i = 1; i <= list.Count - 1; i++)
       {
-        DateTime written = list[i].FileInfo.LastWriteTime;
-        if (written < newest)
+        if (i > list.Count - 1) break;
+
+        if (list[i - 1].FileInfo.LastWriteTime < list[i].FileInfo.LastWriteTime)
+        {
           list.RemoveAt(i--);
-        else
-          newest = written;
+        }
       }
 
       // Two or more survivors go to the dialog, where cancelling returns null. One survivor opens
