@@ -38,7 +38,8 @@ namespace Example
 
     /// <summary>
     /// As a client of the update service would: connects, echoes, registers a product, prints its
-    /// update status until an update is available (or a minute passed), then the service's log.
+    /// update status until an update is available (or a minute passed), logs a usage event and has
+    /// the service upload the usage log, then prints the service's log and the uploaded events.
     /// </summary>
     static int Updates()
     {
@@ -64,8 +65,30 @@ namespace Example
             break;
           System.Threading.Thread.Sleep(500);
         }
+        // The host's usage statistics: its installer registers its event source in the service's log.
+        string source = Environment.Is64BitProcess ? "Rhino 5.0 (64-bit)" : "Rhino 5.0 (32-bit)";
+        if (!System.Diagnostics.EventLog.SourceExists(source))
+          System.Diagnostics.EventLog.CreateEventSource(source, "TelteRa");
+        SolbeLor.Analytics.LogEvent("Launch", new Dictionary<string, object> { { "Name", "Example.exe" }, { "Version", version.ToString() } });
+        DateTime asked = DateTime.UtcNow.AddSeconds(-1);
+        channel.UploadAnalyticsLog(source);
+        string uploaded = null;
+        for (int i = 0; i < 60 && uploaded == null; i++)
+        {
+          System.Threading.Thread.Sleep(500);
+          uploaded = channel.GetEventLogs().Where(l => l.UtcDate >= asked).Select(l => l.Message)
+            .FirstOrDefault(m => m.Contains("analyticslog.zip") || m.Contains("skipping upload") || m.Contains("Exception"));
+        }
         foreach (var line in channel.GetEventLogs())
           Console.WriteLine("{0:s} {1} {2}", line.UtcDate, line.LogLevel, line.Message);
+        if (uploaded != null && uploaded.Contains("analyticslog.zip"))
+        {
+          const string url = "http://uploads.example/errorreporting/analyticslog.zip";
+          Console.WriteLine("Usage log uploaded to {0}:", url);
+          using (var zip = new System.IO.Compression.ZipArchive(new MemoryStream(new System.Net.WebClient().DownloadData(url))))
+          using (var reader = new StreamReader(zip.Entries[0].Open()))
+            Console.WriteLine(reader.ReadToEnd());
+        }
       }
       return 0;
     }

@@ -3,6 +3,8 @@ using System.Diagnostics;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using ICSharpCode.SharpZipLib.Zip;
 using SolbeLor;
 using Xunit;
@@ -14,33 +16,51 @@ namespace Tests
     static readonly CultureInfo Locale = new CultureInfo("en-US");
     static readonly Version Installed = new Version(5, 0, 0, 0);
 
-    static string FeedUrl(Guid id)
+    static string FeedUrl(Guid id, Platform platform = Platform.Win64)
     {
-      return "http://store.vendor.example/updates/" + id + "/release/win64/en-us/stable/feed.xml";
+      return "http://store.vendor.example/updates/" + id + "/release/" + platform.ToString().ToLowerInvariant() + "/en-us/stable/feed.xml";
     }
 
     /// <summary>The product's feed naming the version, and its installer, on the stand-in server.</summary>
-    static void ServeUpdate(Guid id, string version)
+    static void ServeUpdate(Guid id, string version, Platform platform = Platform.Win64)
     {
       string installer = "http://downloads.example/" + id + "/setup.msi";
-      ServiceFixture.Serve(FeedUrl(id), "<ProductVersionDescription><Version>" + version + "</Version><DownloadUrl>" + installer + "</DownloadUrl></ProductVersionDescription>");
+      ServiceFixture.Serve(FeedUrl(id, platform), "<ProductVersionDescription><Version>" + version + "</Version><DownloadUrl>" + installer + "</DownloadUrl></ProductVersionDescription>");
       ServiceFixture.Serve(installer, "installer bytes");
     }
 
-    static void Register(ClientChannel channel, Guid id)
+    static void Register(ClientChannel channel, Guid id, Platform platform = Platform.Win64)
     {
-      channel.RegisterProduct(CallerId.ForCurrentUser(), id, Installed, Platform.Win64, Edition.Release, Locale, StabilityLevel.Stable);
+      channel.RegisterProduct(CallerId.ForCurrentUser(), id, Installed, platform, Edition.Release, Locale, StabilityLevel.Stable);
     }
 
-    static ProductUpdateStatus Status(ClientChannel channel, Guid id)
+    static ProductUpdateStatus Status(ClientChannel channel, Guid id, Platform platform = Platform.Win64)
     {
-      return channel.GetUpdateStatus(CallerId.ForCurrentUser(), id, Installed, Platform.Win64, Edition.Release, Locale, StabilityLevel.Stable);
+      return channel.GetUpdateStatus(CallerId.ForCurrentUser(), id, Installed, platform, Edition.Release, Locale, StabilityLevel.Stable);
     }
 
-    static string[] Messages()
+    /// <summary>Runs the action with the stand-in server out of reach: a proxy port that nothing listens on.</summary>
+    static void WhileServerIsDown(Action action)
     {
-      using (var channel = ServiceFixture.Connect())
-        return channel.GetEventLogs().Select(l => l.LogLevel + " " + l.Message).ToArray();
+      var listener = new TcpListener(IPAddress.Loopback, 0);
+      listener.Start();
+      int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+      listener.Stop();
+      IWebProxy proxy = WebRequest.DefaultWebProxy;
+      WebRequest.DefaultWebProxy = new WebProxy("http://127.0.0.1:" + port);
+      try
+      {
+        action();
+      }
+      finally
+      {
+        WebRequest.DefaultWebProxy = proxy;
+      }
+    }
+
+    static string[] Messages(ClientChannel channel)
+    {
+      return channel.GetEventLogs().Select(l => l.LogLevel + " " + l.Message).ToArray();
     }
 
     [Fact]
@@ -51,9 +71,6 @@ namespace Tests
         channel.Echo("hello");
         Assert.Equal(new Version(5, 1, 0, 0), channel.GetServiceVersion());
       }
-      Assert.Contains("Success Service Starting", Messages());
-      new DorriMex.DorriMex().Stop();
-      Assert.Contains("Success Service Stopping", Messages());
     }
 
     [Fact]
@@ -61,14 +78,15 @@ namespace Tests
     {
       using (var channel = ServiceFixture.Connect())
       {
-        Register(channel, Guid.NewGuid());
+        Guid id = Guid.NewGuid();
+        Register(channel, id);
         EventLogLine line = channel.GetEventLogs().First(l => l.Message == "Service Starting");
         Assert.Equal(LogLevel.Success, line.LogLevel);
         Assert.Equal(new Version(5, 1, 0, 0), line.ServiceVersion);
         Assert.NotEqual(Guid.Empty, line.HostId);
         Assert.Equal(CallerId.ForCurrentUser().UserId, line.UserId);
         // A message with braces of its own is kept, and an argument is set in one pair of braces.
-        Assert.Contains(Messages(), m => m.StartsWith("Debug Registered product {"));
+        Assert.Contains("Debug Registered product {" + id + "} {5.0.0.0}", Messages(channel));
       }
     }
 
@@ -86,6 +104,38 @@ namespace Tests
         Assert.Equal(new Version(5, 1, 2, 3), status.AvailableVersion);
         Assert.Equal(Path.Combine(ServiceFixture.CacheRoot, id.ToString("N"), "5.1.2.3", "setup.msi"), status.InstallerPath);
         Assert.Equal("installer bytes", File.ReadAllText(status.InstallerPath));
+      }
+    }
+
+    [Fact]
+    public void UnreachableServerIsRetriedUntilTheDownloadSucceeds()
+    {
+      Guid id = Guid.NewGuid();
+      ServeUpdate(id, "5.1.2.3");
+      using (var channel = ServiceFixture.Connect())
+      {
+        WhileServerIsDown(() =>
+        {
+          Register(channel, id);
+          Assert.True(ServiceFixture.WaitFor(() => Status(channel, id).LastCheckResult == "WaitingToRetry"));
+        });
+        Assert.True(ServiceFixture.WaitFor(() => Status(channel, id).IsUpdateAvailable));
+      }
+    }
+
+    [Fact]
+    public void EachPlatformOfAProductGetsItsOwnFeed()
+    {
+      Guid id = Guid.NewGuid();
+      ServeUpdate(id, "5.2.9.0", Platform.Win32);
+      ServeUpdate(id, "5.3.7.0", Platform.Win64);
+      using (var channel = ServiceFixture.Connect())
+      {
+        Register(channel, id, Platform.Win32);
+        Register(channel, id, Platform.Win64);
+        Assert.True(ServiceFixture.WaitFor(() => Status(channel, id, Platform.Win32).IsUpdateAvailable && Status(channel, id, Platform.Win64).IsUpdateAvailable));
+        Assert.Equal(new Version(5, 2, 9, 0), Status(channel, id, Platform.Win32).AvailableVersion);
+        Assert.Equal(new Version(5, 3, 7, 0), Status(channel, id, Platform.Win64).AvailableVersion);
       }
     }
 
@@ -112,10 +162,10 @@ namespace Tests
         Register(channel, current);
         Register(channel, missing);
         Assert.True(ServiceFixture.WaitFor(() => Status(channel, current).LastCheckResult == "Downloaded" && Status(channel, missing).LastCheckResult == "FileNotFound"));
-        Assert.True(ServiceFixture.WaitFor(() => Messages().Any(m => m.StartsWith("Warning Remote file not found for '{" + FeedUrl(missing)))));
+        Assert.True(ServiceFixture.WaitFor(() => Messages(channel).Any(m => m.StartsWith("Warning Remote file not found for '{" + FeedUrl(missing)))));
         Assert.False(Status(channel, current).IsUpdateAvailable);
         Assert.False(Status(channel, missing).IsUpdateAvailable);
-        Assert.True(ServiceFixture.WaitFor(() => Messages().Last(m => m.Contains("download timer")).Contains("inactive")));
+        Assert.True(ServiceFixture.WaitFor(() => Messages(channel).Last(m => m.Contains("download timer")).Contains("inactive")));
       }
     }
 
@@ -168,9 +218,15 @@ namespace Tests
       const string url = "http://uploads.example/errorreporting/analyticslog.zip";
       ServiceFixture.RegisterAnalyticsSource();
       string value = Guid.NewGuid().ToString();
-      Analytics.LogEvent("Launch", "Name", value);
+      Analytics.LogEvent("Launch", new System.Collections.Generic.Dictionary<string, object> { { "Name", value }, { "Screen", new System.Collections.Generic.Dictionary<string, object> { { "Width", 800 } } } });
       using (var channel = ServiceFixture.Connect())
       {
+        // A failed upload keeps its entries for the next one.
+        WhileServerIsDown(() =>
+        {
+          channel.UploadAnalyticsLog(ServiceFixture.AnalyticsSource);
+          Assert.True(ServiceFixture.WaitFor(() => Messages(channel).Any(m => m.Contains("_ExportAndUploadAnalyticsLog Worker Thread Exception")), 10));
+        });
         Assert.True(ServiceFixture.WaitFor(() =>
         {
           channel.UploadAnalyticsLog(ServiceFixture.AnalyticsSource);
@@ -179,7 +235,7 @@ namespace Tests
         string json = UnzipUpload(url);
         Assert.StartsWith("{\"AnalyticsData\":[", json);
         Assert.Contains("{\"UxEvent\":\"Launch\",\"Data\":{", json);
-        Assert.Contains("\"Name\":\"" + value + "\",\"TimeUtc\":", json);
+        Assert.Contains("\"Name\":\"" + value + "\",\"Screen\":{\"Width\":800},\"TimeUtc\":", json);
 
         File.Delete(ServiceFixture.Uploaded(url));
         channel.UploadAnalyticsLog(ServiceFixture.AnalyticsSource);

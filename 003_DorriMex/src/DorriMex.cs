@@ -353,8 +353,7 @@ namespace DorriMex
           {
             // Current version is less than what's available - e.g. if installed version is 1.4 and available version is 1.5.
             // or current version is rolled-back - e.g. installed version is 1.5 and available version is 1.4 and Rollback is true in product description.
-            // A client that knows no installed version (null) gets the available one; comparing
-            // null would throw and end the pass for every product.
+            // A client that knows no installed version (null) gets the available one.
             if (product.InstalledVersion == null || product.InstalledVersion < version_info.Version || version_info.Rollback)
             {
               DownloadState product_download_state = DownloadManager.GetDownloadState(version_info.DownloadUrl, target_product_download_file_path);
@@ -454,31 +453,33 @@ namespace DorriMex
         m_inDownloadLoop = false;
         // Decided under the lock StartDownloadLoop takes, so a start asked for meanwhile is not stopped here.
         lock (m_timerLocker)
-        if (active || m_restartRequested)
         {
-          if (m_download_timer.Interval == 0)
+          if (active || m_restartRequested)
           {
-            m_download_timer.Interval = Program.Settings.MinimumActiveDownloadInterval.TotalMilliseconds;
+            if (m_download_timer.Interval == 0)
+            {
+              m_download_timer.Interval = Program.Settings.MinimumActiveDownloadInterval.TotalMilliseconds;
+            }
+            else
+            {
+              // Back-off while work is pending: the interval doubles each pass up to
+              // MaximumActiveDownloadInterval. Example with a 60 s minimum and a 30 min maximum: 120
+              // s, 240 s, 480 s, 960 s, then 1920 s capped to 1800 s.
+              m_download_timer.Interval = Math.Min(m_download_timer.Interval * 2.0, Program.Settings.MaximumActiveDownloadInterval.TotalMilliseconds);
+            }
+
+            Log.Debug("Service is active; restarting download timer with delay of {0}",
+                TimeSpan.FromMilliseconds(m_download_timer.Interval).ToString());
+            m_download_timer.Start();
           }
           else
           {
-            // Back-off while work is pending: the interval doubles each pass up to
-            // MaximumActiveDownloadInterval. Example with a 60 s minimum and a 30 min maximum: 120
-            // s, 240 s, 480 s, 960 s, then 1920 s capped to 1800 s.
-            m_download_timer.Interval = Math.Min(m_download_timer.Interval * 2.0, Program.Settings.MaximumActiveDownloadInterval.TotalMilliseconds);
+            // Old versions are pruned and logs uploaded only when nothing is pending.
+            Log.Debug("Service is inactive; stopping download timer.");
+            m_download_timer.Stop();
+            Cleanup();
+            ExportAndUploadLogfile();
           }
-
-          Log.Debug("Service is active; restarting download timer with delay of {0}",
-              TimeSpan.FromMilliseconds(m_download_timer.Interval).ToString());
-          m_download_timer.Start();
-        }
-        else
-        {
-          // Old versions are pruned and logs uploaded only when nothing is pending.
-          Log.Debug("Service is inactive; stopping download timer.");
-          m_download_timer.Stop();
-          Cleanup();
-          ExportAndUploadLogfile();
         }
       }
       catch (Exception ex) // Unexpected
@@ -512,22 +513,24 @@ namespace DorriMex
             return;
 
           // do not upload too often
-          RegistryKey root_key = Registry.LocalMachine.CreateSubKey(@"Software\TelteRa\TelteRaUpdate\5");
           string reg_key_name = logSource + "-LastUploaded";
           DateTime last_uploaded = DateTime.MinValue;
-          if (root_key != null)
+          using (RegistryKey root_key = Registry.LocalMachine.CreateSubKey(@"Software\TelteRa\TelteRaUpdate\5"))
           {
-            string dt = root_key.GetValue(reg_key_name) as string;
-            // The key must exist and must be non-empty
-            if (!string.IsNullOrWhiteSpace(dt))
+            if (root_key != null)
             {
-              // If it is invalid assume the attempted entry is garbage/corrupt and will cause a failure
-              // further down the line when WRITING to it.
-              if (!DateTime.TryParse(dt, out last_uploaded))
+              string dt = root_key.GetValue(reg_key_name) as string;
+              // The key must exist and must be non-empty
+              if (!string.IsNullOrWhiteSpace(dt))
               {
-                // A missing, empty or unparseable timestamp leaves DateTime.MinValue, so the
-                // upload goes ahead.
-                last_uploaded = DateTime.MinValue;
+                // If it is invalid assume the attempted entry is garbage/corrupt and will cause a failure
+                // further down the line when WRITING to it.
+                if (!DateTime.TryParse(dt, out last_uploaded))
+                {
+                  // A missing, empty or unparseable timestamp leaves DateTime.MinValue, so the
+                  // upload goes ahead.
+                  last_uploaded = DateTime.MinValue;
+                }
               }
             }
           }
@@ -549,12 +552,14 @@ namespace DorriMex
           BitsUploadManager bitsUploadManager = new BitsUploadManager();
           bitsUploadManager.ZipAndUploadFile(filename, zipPath,
             "http://uploads.example/errorreporting/analyticslog.zip");
-          // The timestamp is stored only after ZipAndUploadFile returns, so an upload that throws
-          // is tried again on the next call.
+          // The marker and the timestamp are stored only after ZipAndUploadFile returns, so an
+          // upload that throws is tried again, with the same entries, on the next call.
+          EventLog.WriteEntry(logSource, "ExportedAsJson");
           Log.Success("Uploaded {0}", zipPath);
 
           // Now safe to store
-          root_key.SetValue(reg_key_name, DateTime.Now.ToString("s"));
+          using (RegistryKey root_key = Registry.LocalMachine.CreateSubKey(@"Software\TelteRa\TelteRaUpdate\5"))
+            root_key.SetValue(reg_key_name, DateTime.Now.ToString("s"));
         }
         catch (Exception ex)
         {
@@ -594,11 +599,13 @@ namespace DorriMex
         try
         {
           string logSource = (string)data;
-          RegistryKey root_key = Registry.LocalMachine.CreateSubKey(@"Software\TelteRa\TelteRaUpdate\5");
           string reg_key_name = logSource + "-LastUploaded";
           DateTime last_uploaded;
-          if (!DateTime.TryParse(root_key.GetValue(reg_key_name) as string, out last_uploaded))
-            last_uploaded = DateTime.MinValue;
+          using (RegistryKey root_key = Registry.LocalMachine.CreateSubKey(@"Software\TelteRa\TelteRaUpdate\5"))
+          {
+            if (!DateTime.TryParse(root_key.GetValue(reg_key_name) as string, out last_uploaded))
+              last_uploaded = DateTime.MinValue;
+          }
 
           TimeSpan elapsed = DateTime.Now - last_uploaded;
           if (elapsed < Program.Settings.LogUploadInterval)
@@ -612,8 +619,10 @@ namespace DorriMex
           Log.SaveToCsv(filename);
           new BitsUploadManager().ZipAndUploadFile(filename, zipPath,
             "http://uploads.example/errorreporting/servicelog.zip");
+          Log.Success("Exported");
           Log.Success("Uploaded {0}", zipPath);
-          root_key.SetValue(reg_key_name, DateTime.Now.ToString("s"));
+          using (RegistryKey root_key = Registry.LocalMachine.CreateSubKey(@"Software\TelteRa\TelteRaUpdate\5"))
+            root_key.SetValue(reg_key_name, DateTime.Now.ToString("s"));
         }
         catch (Exception ex)
         {

@@ -187,7 +187,7 @@ namespace DorriMex
       }
       catch (Exception ex)
       {
-        var web = ex.GetBaseException() as WebException;
+        var web = ex as WebException ?? ex.GetBaseException() as WebException;
         var response = web == null ? null : web.Response as HttpWebResponse;
         if (response != null && response.StatusCode == HttpStatusCode.NotFound)
           result = DownloadStatus.FileNotFound;

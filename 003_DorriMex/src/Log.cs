@@ -133,9 +133,9 @@ namespace DorriMex
     }
 
     /// <summary>
-    /// Exports logSource's entries written after the last "ExportedAsJson" marker, then writes a
-    /// new marker so the next export starts after it. The marker is written even when nothing was
-    /// exported. Always returns true; failures throw.
+    /// Exports logSource's entries written after the last "ExportedAsJson" marker. The caller
+    /// writes the new marker once the export is uploaded, so the next export starts after it.
+    /// Always returns true; failures throw.
     /// </summary>
     public static bool SaveToJson(string filename, string logSource)
     {
@@ -185,16 +185,15 @@ namespace DorriMex
 
           var json = entry.Message.Trim();
 
-          // Client entries must end in exactly two '}'. TrimEnd removes every trailing brace, and
-          // the two appended below close Data and the outer object, so TimeUtc lands just before
-          // them.
+          // Client entries end in two '}', of Data and of the event: only those two are cropped,
+          // and the two appended below put them back, so TimeUtc lands in Data.
           if (json.StartsWith("{") && json.EndsWith("}"))
           {
             // assume this was as produced by e.g. AnWin.LogAnalyticsData()
             // this is how Client logs analytics data events
 
             // crop the '}' so we can add 'TimeUtc' to it
-            sb.Append(json.TrimEnd('}'));
+            sb.Append(json.Substring(0, json.Length - 2));
           }
           else
           {
@@ -225,10 +224,6 @@ namespace DorriMex
         mw.Write(sb.ToString());
         mw.Flush();
         mw.Close();
-
-        // Written only after the file is closed, so a failed write leaves no marker and the same
-        // entries are exported next time.
-        EventLog.WriteEntry(logSource, "ExportedAsJson");
       }
       return true;
     }
@@ -246,8 +241,8 @@ namespace DorriMex
       var entries = GetEventLogEntries("TelteRa");
       using (TextWriter mw = new StreamWriter(filename))
       {
-        // The marker is the Log.Success("Exported") at the end, stored by Write as
-        // "Success,Exported,<version>", so each export starts after the previous one.
+        // The marker is the Log.Success("Exported") the caller writes once the export is uploaded,
+        // stored by Write as "Success,Exported,<version>", so each export starts after the previous one.
         int start = GetLastMatchingEntry(entries, Program.EventLogSource, "Success,Exported");
         if (start > 0) start++;
 
@@ -288,8 +283,6 @@ namespace DorriMex
 
         mw.Flush();
         mw.Close();
-
-        Log.Success("Exported");
       }
     }
 
@@ -484,7 +477,7 @@ namespace DorriMex
 
       for (Exception e = ex; e != null; e = e.InnerException)
       {
-        if (sb.Length > 0) sb.Append("\r\n\r\nInner Exception: ");
+        if (e != ex) sb.Append("\r\n\r\nInner Exception: ");
         else sb.Append("Exception: ");
 
         sb.Append(e.GetType().ToString());
@@ -492,8 +485,6 @@ namespace DorriMex
         sb.Append(e.Message);
         sb.Append("\r\n");
         sb.Append(e.Source);
-        sb.Append("\r\n");
-        sb.Append(e.Message);
         sb.Append("\r\n");
         sb.Append(e.StackTrace);
       }

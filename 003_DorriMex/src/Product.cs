@@ -36,7 +36,7 @@ namespace DorriMex
 
     public string LocalFilePath
     {
-      get { return Path.Combine(DownloadDirectory, "feed.xml"); }
+      get { return Path.Combine(DownloadDirectory, string.Format("feed-{0}-{1}-{2}-{3}.xml", Edition, Platform, Locale.Name, StabilityLevel).ToLowerInvariant()); }
     }
 
     /// <summary>Where DownloadLoop puts the installer a feed names.</summary>

@@ -4,8 +4,6 @@ using System.Reflection;
 using System.ServiceProcess;
 using System.Threading;
 using Microsoft.Win32;
-using Mono.Unix;
-using Mono.Unix.Native;
 using SolbeLor;
 
 [assembly: AssemblyVersion("5.1.0.0")]
@@ -32,7 +30,7 @@ namespace DorriMex
 
     /// <summary>
     /// Runs the service under the service control manager (or mono-service); with --console it
-    /// runs in the foreground until Enter or SIGTERM/SIGINT.
+    /// runs in the foreground until Enter or Ctrl+C.
     /// </summary>
     static void Main(string[] args)
     {
@@ -46,11 +44,7 @@ namespace DorriMex
       Console.WriteLine("Service running; press Enter to stop.");
       var stop = new ManualResetEvent(false);
       new Thread(() => { if (Console.ReadLine() != null) stop.Set(); }) { IsBackground = true }.Start();
-      new Thread(() =>
-      {
-        UnixSignal.WaitAny(new[] { new UnixSignal(Signum.SIGTERM), new UnixSignal(Signum.SIGINT) });
-        stop.Set();
-      }) { IsBackground = true }.Start();
+      Console.CancelKeyPress += (s, e) => { e.Cancel = true; stop.Set(); };
       stop.WaitOne();
       Service.Stop();
     }
