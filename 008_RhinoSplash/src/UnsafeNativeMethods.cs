@@ -1,13 +1,16 @@
 using System;
+using System.Collections.Generic;
+using System.Drawing;
 using System.Linq;
+using System.Threading;
 using System.Windows.Forms;
 
 namespace RhinoSplash
 {
   /// <summary>
   /// The window calls the splash makes, in managed code so they work where there is no user32
-  /// (Mono): a window is enabled unless a dialog of its own disables it; z-order and the caption drag are left to the
-  /// window manager.
+  /// (Mono): a window is enabled unless a dialog of its own disables it; a drag by the caption moves the window
+  /// with the pointer; z-order is left to the window manager.
   /// </summary>
   static class UnsafeNativeMethods
   {
@@ -54,13 +57,36 @@ namespace RhinoSplash
       return true;
     }
 
+    /// <summary>Takes the mouse from the control of this thread that holds it.</summary>
     public static bool ReleaseCapture()
     {
-      return true;
+      Control captured = Application.OpenForms.Cast<Form>().Where(f => !f.InvokeRequired).SelectMany(Captured).FirstOrDefault();
+      if (captured != null)
+        captured.Capture = false;
+      return captured != null;
     }
 
+    static IEnumerable<Control> Captured(Control parent)
+    {
+      return parent.Capture ? new[] { parent } : parent.Controls.Cast<Control>().SelectMany(Captured);
+    }
+
+    /// <summary>
+    /// A left click on the caption (WM_NCLBUTTONDOWN, HT_CAPTION) moves the window with the pointer
+    /// until the button is released, as the system's drag does; other messages are not handled.
+    /// </summary>
     public static IntPtr SendMessage(IntPtr hWnd, int msg, int wParam, int lParam)
     {
+      Form form = Control.FromHandle(hWnd) as Form;
+      if (form == null || msg != WM_NCLBUTTONDOWN || wParam != HT_CAPTION)
+        return IntPtr.Zero;
+      Point pointer = Cursor.Position, location = form.Location;
+      while ((Control.MouseButtons & MouseButtons.Left) != 0 && !form.IsDisposed)
+      {
+        form.Location = new Point(location.X + Cursor.Position.X - pointer.X, location.Y + Cursor.Position.Y - pointer.Y);
+        Application.DoEvents();
+        Thread.Sleep(10);
+      }
       return IntPtr.Zero;
     }
   }

@@ -9,9 +9,9 @@ namespace RMA.OpenNURBS
 {
   public class IOn
   {
-    public enum object_type { unknown_object_type, point_object, curve_object, surface_object, brep_object, mesh_object, light_object, instance_reference }
-    public enum mesh_type { default_mesh, render_mesh, analysis_mesh, preview_mesh, any_mesh }
-    public enum view_projection { unknown_view, parallel_view, perspective_view }
+    public enum object_type { mesh_object, instance_reference }
+    public enum mesh_type { render_mesh }
+    public enum view_projection { parallel_view, perspective_view }
   }
 
   public static class OnUtil
@@ -92,7 +92,6 @@ namespace RMA.OpenNURBS
   public interface IOnMesh
   {
     int VertexCount();
-    int FaceCount();
   }
 
   /// <summary>Vertices, optional normals and texture coordinates per vertex, triangle (vi[2]==vi[3]) and quad faces.</summary>
@@ -107,7 +106,6 @@ namespace RMA.OpenNURBS
     public OnMesh(IOnMesh src) { Append(src); }
 
     public int VertexCount() { return m_V.Count; }
-    public int FaceCount() { return m_F.Count; }
     public bool HasVertexNormals() { return m_N.Count == m_V.Count && m_V.Count > 0; }
     public bool HasTextureCoordinates() { return m_T.Count == m_V.Count && m_V.Count > 0; }
 
@@ -227,7 +225,7 @@ namespace RMA.OpenNURBS
 
   public class OnLight : IOnLight
   {
-    public enum light_style { point_light, directional_light, spot_light, ambient_light }
+    public enum light_style { point_light, directional_light, spot_light }
     public light_style m_style = light_style.directional_light;
     public IOnColor m_diffuse = new OnColor(255, 255, 255);
     public On3dPoint m_location = new On3dPoint(0, 0, 0);

@@ -12,7 +12,7 @@ namespace RMA.Rhino
 {
   public class IRhinoCommand
   {
-    public enum result { success, cancel, nothing, failure }
+    public enum result { success }
   }
 
   public class IRhinoCommandContext
@@ -86,14 +86,10 @@ namespace RMA.Rhino
     public void SaveProfileInt(string section, string entry, int value) { Save(section, entry, value); }
   }
 
+  /// <summary>A file type an export plug-in adds to the host's Export dialog (which is not here).</summary>
   public class MRhinoFileType
   {
-    public Guid m_plugin_id;
-    public string m_description, m_extension;
-    public MRhinoFileType(Guid pluginId, string description, string extension)
-    {
-      m_plugin_id = pluginId; m_description = description; m_extension = extension;
-    }
+    public MRhinoFileType(Guid pluginId, string description, string extension) { }
   }
 
   public class ArrayMRhinoFileType : List<MRhinoFileType>
@@ -293,11 +289,10 @@ namespace RMA.Rhino
     public List<MRhinoLayer> m_layer_table = new List<MRhinoLayer> { new MRhinoLayer { m_name = "Default" } };
     public List<MRhinoObject> m_objects = new List<MRhinoObject>();
     readonly MRhinoDocProperties m_properties = new MRhinoDocProperties();
-    public int m_redraw_count;
 
     public MRhinoObject AddObject(MRhinoObject obj) { m_objects.Add(obj); return obj; }
     public MRhinoDocProperties Properties() { return m_properties; }
-    public void Redraw() { m_redraw_count++; }
+    public void Redraw() { }
 
     public MRhinoObject LookupObjectByRuntimeSerialNumber(uint serial)
     {

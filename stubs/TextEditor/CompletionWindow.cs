@@ -9,7 +9,7 @@ using ICSharpCode.TextEditor;
 
 namespace ICSharpCode.TextEditor.Gui.CompletionWindow
 {
-  public enum CompletionDataProviderKeyResult { NormalKey, InsertionKey, BeforeStartKey }
+  public enum CompletionDataProviderKeyResult { NormalKey, InsertionKey }
 
   public interface ICompletionData
   {

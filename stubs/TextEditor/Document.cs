@@ -22,7 +22,7 @@ namespace ICSharpCode.TextEditor.Document
 {
   public enum LineViewerStyle { None, FullRow }
   public enum TextWordType { Word, Space, Tab }
-  public enum FoldType { Unspecified, MemberBody, Region, TypeBody }
+  public enum FoldType { MemberBody }
 
   public class TextWord
   {
@@ -104,13 +104,10 @@ namespace ICSharpCode.TextEditor.Document
   {
     public FoldMarker(IDocument document, int startLine, int startColumn, int endLine, int endColumn, FoldType foldType, string foldText)
     {
-      StartLine = startLine; StartColumn = startColumn; EndLine = endLine; EndColumn = endColumn; FoldType = foldType; FoldText = foldText;
+      StartLine = startLine; EndLine = endLine; FoldText = foldText;
     }
     public int StartLine { get; private set; }
-    public int StartColumn { get; private set; }
     public int EndLine { get; private set; }
-    public int EndColumn { get; private set; }
-    public FoldType FoldType { get; private set; }
     public string FoldText { get; private set; }
   }
 

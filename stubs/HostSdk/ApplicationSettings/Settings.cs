@@ -5,7 +5,7 @@ using System.Windows.Forms;
 
 namespace Rhino.ApplicationSettings
 {
-  public enum Installation { Undefined = 0, Commercial, Educational, EducationalLab, NotForResale, NotForResaleLab, Beta, BetaLab, Evaluation, Corporate, EvaluationTimed }
+  public enum Installation { Commercial, Educational, EducationalLab, NotForResale, NotForResaleLab, Beta, BetaLab, Evaluation, Corporate, EvaluationTimed }
 
   public static class FileSettings
   {

@@ -9,12 +9,12 @@ using System.Linq;
 
 namespace Rhino.Commands
 {
-  public enum Result { Success, Cancel, Nothing, Failure, UnknownCommand, CancelModelessDialog, ExitRhino }
+  public enum Result { Success, Cancel }
 
   public enum RunMode { Interactive, Scripted }
 
   [Flags]
-  public enum Style { None = 0, Hidden = 1, ScriptRunner = 2, Transparent = 4, DoNotRepeat = 8, NotUndoable = 16 }
+  public enum Style { Hidden = 1, ScriptRunner = 2, Transparent = 4 }
 
   [AttributeUsage(AttributeTargets.Class)]
   public sealed class CommandStyleAttribute : Attribute

@@ -7,7 +7,7 @@ using System.Linq;
 
 namespace Rhino.Input
 {
-  public enum GetResult { NoResult, Cancel, Nothing, Option, Number, Color, Undo, Miss, Point, Point2d, Line2d, Rectangle2d, Object, String, CustomMessage, Timeout, Circle, Plane, Cylinder, Sphere, Angle, Distance, Direction, Frame, User1, User2, User3, User4, User5, ExitRhino }
+  public enum GetResult { NoResult, Cancel, Nothing, Option, String }
 }
 
 namespace Rhino.Input.Custom
@@ -17,12 +17,10 @@ namespace Rhino.Input.Custom
     public OptionToggle(bool initialValue, string offValue, string onValue)
     {
       CurrentValue = initialValue;
-      OffValue = offValue;
       OnValue = onValue;
     }
 
     public bool CurrentValue { get; set; }
-    internal string OffValue { get; private set; }
     internal string OnValue { get; private set; }
   }
 

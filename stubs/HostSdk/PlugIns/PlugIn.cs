@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace Rhino.PlugIns
 {
-  public enum PlugInLoadTime { Disabled, AtStartup, WhenNeeded, WhenNeededIgnoreDockingBars, WhenNeededOrOptionsDialog, WhenNeededOrTabbedDockBar }
+  public enum PlugInLoadTime { WhenNeeded, WhenNeededOrOptionsDialog }
 
   public abstract class PlugIn
   {

@@ -1,3 +1,4 @@
+# Stand-in of the host's rhinoscriptsyntax application functions: Command runs a macro at the host's command line.
 import Rhino
 
 def Command(commandString, echo=True):

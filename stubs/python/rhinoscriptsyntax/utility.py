@@ -1,3 +1,4 @@
+# Stand-in of the host's rhinoscriptsyntax utility functions: Prompt writes to the host's command line.
 import Rhino
 
 def Prompt(message=None):
