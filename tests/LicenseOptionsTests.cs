@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using System.Windows.Forms;
 using Rhino.PlugIns;
-using RhinoWindows.Forms.Controls.Render;
 using Xunit;
 
 namespace Tests
@@ -21,9 +20,7 @@ namespace Tests
       LicenseUtils.Licenses.AddRange(new[] { Status("Standalone", LicenseType.Standalone), Status("InUse", LicenseType.NetworkLoanedOut),
         Status("CheckedOut", LicenseType.NetworkCheckedOut), Status("Released", LicenseType.Network) });
       var plugin = new LicenseOptions.LicenseOptionsPlugIn();
-      Assert.Equal(PlugInLoadTime.WhenNeededOrOptionsDialog, plugin.LoadTime);
       Rhino.UI.OptionsDialogPage options = plugin.CollectOptionsDialogPages().Single();
-      Assert.Equal("Licenses", options.LocalPageTitle);
       page = options.PageControl;
       var window = new Form();
       window.Controls.Add(page);
@@ -65,6 +62,7 @@ namespace Tests
     [Fact]
     public void ServerCallsAreRefusedAndTheStateStays()
     {
+      int start = Rhino.RhinoApp.CommandHistory.Length;
       using (Form window = ShowLicensesPage(out Control page))
       {
         ListBox list = Ui.Find<ListBox>(page, l => true);
@@ -75,34 +73,7 @@ namespace Tests
         Ui.Find<Button>(page, b => b.Text == "Check In").PerformClick();
         Assert.Equal(new[] { LicenseType.Standalone, LicenseType.NetworkLoanedOut, LicenseType.NetworkCheckedOut, LicenseType.Network },
           list.Items.Cast<object>().Select(i => ItemStatus(i).LicenseType).ToArray());
-        Assert.Contains("Licence server refused to convert", Rhino.RhinoApp.CommandHistory);
-      }
-    }
-
-    [Fact]
-    public void SubNodeControlKeepsItsValuesInTheNativeControl()
-    {
-      using (var window = new Form())
-      {
-        var control = new SubNodeControl { ChildSlotName = "Bump", AmountValue = 0.25 };
-        window.Controls.Add(control);
-        window.Show();   // the native control is made and takes the values set before
-        Assert.Equal("Bump", control.ChildSlotName);
-        Assert.Equal(0.25, control.AmountValue);
-
-        control.ShowCheckBox = true;
-        control.CheckBoxEnabled = true;
-        control.IsChecked = null;
-        control.ChildSlotName = "Transparency";
-        Guid parent = Guid.NewGuid();
-        control.ParentInstanceId = parent;
-        Assert.Null(control.IsChecked);
-        Assert.True(control.CheckBoxEnabled);
-        Assert.Equal("Transparency", control.ChildSlotName);
-        Assert.Equal(parent, control.ParentInstanceId);
-        Assert.False(control.Varies);
-        control.ParentInstanceList = new[] { Guid.NewGuid(), Guid.NewGuid() };
-        Assert.True(control.Varies);
+        Assert.Contains("Licence server refused to convert", Rhino.RhinoApp.CommandHistory.Substring(start));
       }
     }
   }

@@ -62,7 +62,7 @@ namespace RhinoWindows.Converters
 			double num;
 			// A numeric string is returned as typed, without reformatting. Any other input returns
 			// a boxed NaN, not a string.
-			if (value is string && double.TryParse (value as string, out num))
+			if (value is string && double.TryParse (value as string, NumberStyles.Float, CultureInfo.InvariantCulture, out num))
 				return value;
 
 			return Double.NaN;
@@ -84,7 +84,7 @@ namespace RhinoWindows.Converters
 				}
 
 				double num;
-				if (value is string && double.TryParse (value as string, out num)) {
+				if (value is string && double.TryParse (value as string, NumberStyles.Float, CultureInfo.InvariantCulture, out num)) {
 					return num;
 				}
 

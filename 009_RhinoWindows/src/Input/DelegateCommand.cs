@@ -17,7 +17,8 @@ namespace RhinoWindows.Input
       m_can_execute = canExecute;
     }
 
-    public event EventHandler CanExecuteChanged;
+    /// <summary>Not raised: canExecute is asked each time.</summary>
+    public event EventHandler CanExecuteChanged { add { } remove { } }
 
     public bool CanExecute(object parameter)
     {
@@ -28,11 +29,6 @@ namespace RhinoWindows.Input
     {
       if (CanExecute(parameter))
         m_execute();
-    }
-
-    public void RaiseCanExecuteChanged()
-    {
-      CanExecuteChanged?.Invoke(this, EventArgs.Empty);
     }
   }
 }
