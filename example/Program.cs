@@ -22,8 +22,8 @@ namespace Example
         case "export-xaml": return ExportXaml(rest);
         case "licenses": return Licenses();
         case "subnode": return SubNode();
-        case "splash": return Splash(false);
-        case "help": return Splash(true);
+        case "splash": return Splash(false, rest.FirstOrDefault());
+        case "help": return Splash(true, null);
         case "update-log": return UpdateLog();
         case "file-open": return FileOpen();
         case "file-save": return FileSave();
@@ -321,17 +321,17 @@ namespace Example
     }
 
     /// <summary>
-    /// splash: the host's start-up with the skin (main window, a splash thread running ShowSplash,
-    /// the progress calls, Initialized, HideSplash); help: ShowHelp.
+    /// splash [&lt;model&gt;]: the host's start-up with the skin (main window, a splash thread running
+    /// ShowSplash, the progress calls, Initialized, HideSplash), then the model opened; help: ShowHelp.
     /// </summary>
-    static int Splash(bool help)
+    static int Splash(bool help, string model)
     {
       Form main = HostMainWindow();
       var skin = new RhinoSplash.RhinoSplashSkin();
       if (help)
       {
         Rhino.RhinoApp.RaiseInitialized();
-        main.Shown += (s, e) => { skin.HostShowHelp(); main.Close(); };
+        main.BeginInvoke((Action)(() => { skin.HostShowHelp(); main.Close(); }));
         Application.Run(main);
         return 0;
       }
@@ -343,7 +343,14 @@ namespace Example
         () => skin.HostBeginLoadPlugIn("Example plug-in"),
         () => skin.HostLicenseCheckCompleted(),
         () => skin.HostEndLoadAtStartPlugIns(),
-        () => { Rhino.RhinoApp.RaiseInitialized(); skin.HostHideSplash(); Console.WriteLine("Host initialised"); },
+        () =>
+        {
+          Rhino.RhinoApp.RaiseInitialized();
+          skin.HostHideSplash();
+          Console.WriteLine("Host initialised");
+          if (model != null)
+            Rhino.RhinoApp.RunScript("_-Open \"" + model + "\"", false);
+        },
       };
       int step = 0;
       var timer = new Timer { Interval = 1500 };
@@ -366,7 +373,7 @@ namespace Example
     /// <summary>update-log: the update service's log viewer, as the host's Options would open it.</summary>
     static int UpdateLog()
     {
-      Application.Run(new RhinoSplash.OptionsLogForm());
+      new RhinoSplash.OptionsLogForm().ShowDialog();
       return 0;
     }
 

@@ -120,6 +120,8 @@ namespace Tests
     [Fact]
     public void HelpShowsTheSplashModallyWithTheLicenceStateAndRefusedLicenceCalls()
     {
+      int start = Rhino.RhinoApp.CommandHistory.Length;
+      string browser = Environment.GetEnvironmentVariable("STUB_TOOLS_LOG");
       using (Form main = NewHost())
       {
         var skin = new RhinoSplashSkin();
@@ -135,11 +137,13 @@ namespace Tests
           Find<Button>(licence, "btnEnterLicense").PerformClick();
           Find<Button>(licence, "btnUseTheZoo").PerformClick();
           Assert.Equal(title, Find<Label>(licence, "labelTitle").Text);
+          Find<Button>(licence, "btnILoveRhino").PerformClick();   // Buy a License: the browser
           Find<Button>(splash, "m_btnClose").PerformClick();
         }, () => { skin.HostShowHelp(); return 0; });
         Assert.Equal("25 saves left", title);
         Assert.True(clockVisible);
-        Assert.Contains("Licence server refused the licence request", Rhino.RhinoApp.CommandHistory);
+        Assert.Contains("Licence server refused the licence request", Rhino.RhinoApp.CommandHistory.Substring(start));
+        Assert.True(ServiceFixture.WaitFor(() => File.Exists(browser) && File.ReadAllText(browser).Contains("IExplore http://www.vendor-store.example/sales"), 10));
       }
     }
 

@@ -327,7 +327,7 @@ namespace RhinoSplash
 
     private void btnILoveRhino_Click(object sender, EventArgs e)
     {
-      System.Diagnostics.Process.Start("http://www.vendor-store.example/sales");
+      SplashController.Data.OpenLink("http://www.vendor-store.example/sales");
     }
 
     private void btnValidateNow_Click(object sender, EventArgs e)

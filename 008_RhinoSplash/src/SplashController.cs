@@ -14,11 +14,21 @@ namespace RhinoSplash
     private static readonly object m_lock_target = new object();
     private static Splash _splash;
     private static bool m_rhino_is_initialized = false;
+    private static bool m_child_dialog_visible, m_hide_after_child_dialog;
 
+    /// <summary>While true the splash is not closed; a close asked for meanwhile happens when it turns false.</summary>
     public static bool ChildDialogVisible
     {
-      get;
-      set;
+      get { return m_child_dialog_visible; }
+      set
+      {
+        m_child_dialog_visible = value;
+        if (!value && m_hide_after_child_dialog)
+        {
+          m_hide_after_child_dialog = false;
+          HideView();
+        }
+      }
     }
 
     public static SplashData Data
@@ -73,12 +83,12 @@ namespace RhinoSplash
     public static string GetFileOnCommandLine()
     {
       string[] args = Environment.GetCommandLineArgs();
-      // Index 0 is the executable path. Switches starting with "/" or "-" are skipped, the first
-      // existing file wins, and null means none.
+      // Index 0 is the executable path. The first argument naming an existing file wins (an
+      // absolute path starts with "/" like a switch), and null means none.
       for (int i = 1; i < args.Length; i++)
       {
         string filename = args[i];
-        if (!filename.StartsWith("/") && !filename.StartsWith("-") && System.IO.File.Exists(filename))
+        if (System.IO.File.Exists(filename))
           return filename;
       }
       return null;
@@ -310,6 +320,11 @@ namespace RhinoSplash
     public static void HideView()
     {
       Program.DebugTrace("SplashController.HideView() starting");
+      if (ChildDialogVisible)
+      {
+        m_hide_after_child_dialog = true;
+        return;
+      }
       try
       {
         Splash existing;

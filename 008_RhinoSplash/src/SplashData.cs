@@ -292,7 +292,7 @@ namespace RhinoSplash
       {
         // Fall back on IExplore, for people running XP with IE8. Earlier versions
         // of windows won't get this far as IE v8 is the lowest one we support.
-        if (ex.GetType().ToString() != "System.ComponentModel.Win32Exception")
+        if (ex.GetType().ToString() == "System.ComponentModel.Win32Exception")
         {
           try
           {

@@ -185,6 +185,9 @@ namespace RhinoSplash
       foreach (Thumbnail thumbnail in m_thumbs)
       {
         thumbnail.DrawToBitmap(m_bmp, new Rectangle(thumbnail.Location.X + 1000, thumbnail.Location.Y + 1000, 300, 300));
+        // Mono draws a control without its children: the tile's name and picture are drawn each.
+        foreach (Control part in thumbnail.Controls)
+          part.DrawToBitmap(m_bmp, new Rectangle(thumbnail.Location.X + 1000 + part.Left, thumbnail.Location.Y + 1000 + part.Top, part.Width, part.Height));
       }
 
       // Grayscale comes first, then a half-alpha white wash that lightens the whole grid.

@@ -31,8 +31,6 @@ namespace RhinoSplash
       Controls.AddRange(new Control[] { text, m_send, ok });
     }
 
-    public CheckBox SendStatistics { get { return m_send; } }
-
     protected override void OnShown(EventArgs e)
     {
       // The splash must not fade away underneath the dialog.
