@@ -342,17 +342,22 @@ namespace Tests
   
     /// <summary>
     /// Runs the menu command while a timer answers each stop of the debugger as the user would:
-    /// step(line, locals) names the button to click. Returns the stops' lines.
+    /// step(line, locals) names the button to click. A stop is taken once the debugger has asked at
+    /// its prompt again since the last click (the dialog stays visible between stops). Returns the
+    /// stops' lines.
     /// </summary>
     static List<int> WhileDebugging(Action run, Func<int, string[], string> step)
     {
       var lines = new List<int>();
+      Func<int> asked = () => System.Text.RegularExpressions.Regex.Matches(RhinoApp.CommandHistory, "<python debug>").Count;
+      int answered = asked();
       var timer = new Timer { Interval = 100 };
       timer.Tick += (s, e) =>
       {
         DebuggerForm dialog = Application.OpenForms.OfType<DebuggerForm>().SingleOrDefault(f => f.Visible);
-        if (dialog == null)
+        if (dialog == null || asked() == answered)
           return;
+        answered = asked();
         var source = (TextEditorControl)typeof(DebuggerForm).GetField("m_text_editor", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(dialog);
         int line = source.ActiveTextAreaControl.Caret.Line + 1;
         lines.Add(line);

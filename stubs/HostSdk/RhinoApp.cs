@@ -130,15 +130,15 @@ namespace Rhino
       Write(message + Environment.NewLine);
     }
 
+    /// <summary>What the command that RunScript ran last returned.</summary>
+    internal static Commands.Result LastCommandResult { get; private set; }
+
     /// <summary>
     /// Runs a macro: its first word names a command ("_" and "-" prefixes ignored) and the rest
     /// answers the command's prompts ("Name=Value" picks an option, "_Enter" ends a prompt). A
     /// registered command runs in scripted mode; the host's own commands are not in the stand-in:
     /// their name goes to the history and the rest waits for the prompts the host part asks.
     /// </summary>
-    /// <summary>What the command that RunScript ran last returned.</summary>
-    internal static Commands.Result LastCommandResult { get; private set; }
-
     public static bool RunScript(string script, bool echo)
     {
       var words = Regex.Matches(script, "\"[^\"]*\"|\\S+").Cast<Match>().Select(m => m.Value.Trim('"')).ToList();

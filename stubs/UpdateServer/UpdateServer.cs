@@ -69,8 +69,14 @@ namespace UpdateServer
           Console.WriteLine("{0} {1}", request[0], uri);
           if (request[0] == "POST" || request[0] == "PUT")
           {
+            // Written beside the target and moved into place: a reader sees the old file or the whole new one.
             Directory.CreateDirectory(Path.GetDirectoryName(path));
-            File.WriteAllBytes(path, body);
+            string temporary = path + "." + Guid.NewGuid().ToString("N") + ".tmp";
+            File.WriteAllBytes(temporary, body);
+            if (File.Exists(path))
+              File.Replace(temporary, path, null);
+            else
+              File.Move(temporary, path);
             Respond(stream, "200 OK", new byte[0]);
           }
           else if (File.Exists(path))
