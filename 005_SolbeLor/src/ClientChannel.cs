@@ -39,8 +39,34 @@ namespace SolbeLor
     public static System.ServiceModel.Channels.Binding CreateBinding()
     {
       if (IsMono)
-        return new NetTcpBinding(SecurityMode.None);
+        return new System.ServiceModel.Channels.CustomBinding(new System.ServiceModel.Channels.BinaryMessageEncodingBindingElement(), new MonoTcpTransport());
       return new NetNamedPipeBinding();
+    }
+
+    /// <summary>
+    /// Mono's net.tcp listener compares each new connection with the remote end of every session it
+    /// accepted before; a session whose socket is closing at that moment throws there, and the new
+    /// connection is dropped unanswered (its client waits for ever). The listener is given a list of
+    /// accepted sessions that keeps none, so that comparison never runs.
+    /// </summary>
+    class MonoTcpTransport : System.ServiceModel.Channels.TcpTransportBindingElement
+    {
+      public MonoTcpTransport() { }
+      MonoTcpTransport(MonoTcpTransport source) : base(source) { }
+      public override System.ServiceModel.Channels.BindingElement Clone() { return new MonoTcpTransport(this); }
+
+      public override System.ServiceModel.Channels.IChannelListener<TChannel> BuildChannelListener<TChannel>(System.ServiceModel.Channels.BindingContext context)
+      {
+        var listener = base.BuildChannelListener<TChannel>(context);
+        listener.GetType().GetField("accepted_channels", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+          .SetValue(listener, new KeepsNone<TChannel>());
+        return listener;
+      }
+
+      class KeepsNone<T> : System.Collections.Generic.SynchronizedCollection<T>
+      {
+        protected override void InsertItem(int index, T item) { }
+      }
     }
 
     string m_host_name;
