@@ -66,13 +66,18 @@ namespace Tests
         .Invoke(control, new object[] { args ?? EventArgs.Empty })));
     }
 
-    /// <summary>The host's splash thread; returns once the splash has loaded (a tab is chosen at the end of its Load).</summary>
+    /// <summary>
+    /// The host's splash thread; returns once the splash has loaded (a tab is chosen at the end of its
+    /// Load) and its window belongs to that thread: Mono runs Load inside the window's creation and
+    /// only then lets InvokeRequired send the host's calls to the splash thread.
+    /// </summary>
     static Thread StartSplash(RhinoSplashSkin skin)
     {
       var thread = new Thread(skin.HostShowSplash) { IsBackground = true };
       thread.SetApartmentState(ApartmentState.STA);
       thread.Start();
-      Assert.True(Pump(() => Splash() != null && new[] { "m_LicensePanel", "m_TemplatePanel", "m_ThumbnailView" }.Any(n => Find<Control>(Splash(), n).Visible)));
+      Assert.True(Pump(() => Splash() != null && Splash().InvokeRequired &&
+        new[] { "m_LicensePanel", "m_TemplatePanel", "m_ThumbnailView" }.Any(n => Find<Control>(Splash(), n).Visible)));
       return thread;
     }
 
