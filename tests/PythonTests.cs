@@ -355,9 +355,10 @@ namespace Tests
       timer.Tick += (s, e) =>
       {
         DebuggerForm dialog = Application.OpenForms.OfType<DebuggerForm>().SingleOrDefault(f => f.Visible);
-        if (dialog == null || asked() == answered)
+        int prompts = asked();
+        if (dialog == null || prompts == answered)
           return;
-        answered = asked();
+        answered = prompts;
         var source = (TextEditorControl)typeof(DebuggerForm).GetField("m_text_editor", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(dialog);
         int line = source.ActiveTextAreaControl.Caret.Line + 1;
         lines.Add(line);
