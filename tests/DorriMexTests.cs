@@ -87,6 +87,9 @@ namespace Tests
         Assert.Equal(CallerId.ForCurrentUser().UserId, line.UserId);
         // A message with braces of its own is kept, and an argument is set in one pair of braces.
         Assert.Contains("Debug Registered product {" + id + "} {5.0.0.0}", Messages(channel));
+        // An exception whose text holds a brace is logged whole.
+        DorriMex.Log.Exception(new InvalidDataException("Unexpected '{' in feed.xml"));
+        Assert.Contains(Messages(channel), m => m.StartsWith("Exception") && m.Contains("Exception: System.IO.InvalidDataException") && m.Contains("Unexpected '{' in feed.xml"));
       }
     }
 

@@ -56,6 +56,8 @@ namespace DorriMex
 
       m_download_timer.Stop();
       m_inOnStop = true;
+      if (m_client_host != null)
+        m_client_host.Close();
     }
 
     /// <summary>
