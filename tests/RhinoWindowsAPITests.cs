@@ -48,12 +48,20 @@ namespace Tests
       return types.Items.Cast<object>().Select(o => o.ToString()).ToArray();
     }
 
+    /// <summary>The open dialog, showing whether its Options button is in view.</summary>
+    class OpenDialogWithOptions : RhinoFileOpenDialog
+    {
+      public bool OptionsVisible { get { return m_btnOptions.Visible; } }
+    }
+
     [Fact]
     public void OpenDialogShowsPlugInTypesAndReturnsTheChosenFile()
     {
       string file = Path.Combine(Folder, "part.obj");
       File.WriteAllText(file, "o part");
-      var dialog = new RhinoFileOpenDialog { InitialDirectory = Folder };
+      var dialog = new OpenDialogWithOptions { InitialDirectory = Folder };
+      // Options without an enable check: the button stays for every file type.
+      dialog.SetOptionsCallbacks(null, index => { });
       dialog.AddFileType("Rhino 3D Models (*.3dm)", "*.3dm");
       dialog.ReadFileTypesFromRegistry();
       string[] shown = null;
@@ -66,6 +74,7 @@ namespace Tests
       Assert.Equal(new[] { "Rhino 3D Models (*.3dm)", "Wavefront OBJ" }, shown);
       Assert.Equal(file, dialog.FileName);
       Assert.Equal(2, dialog.SelectedFileTypeIndex);
+      Assert.True(dialog.OptionsVisible);
     }
 
     [Fact]

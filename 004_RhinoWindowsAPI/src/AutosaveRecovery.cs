@@ -55,7 +55,7 @@ namespace Rhino.WindowsAPI
       // without asking.
       if (list.Count > 1)
       {
-        AutosaveRecoveryForm crashForm = new AutosaveRecoveryForm(list);
+        using AutosaveRecoveryForm crashForm = new AutosaveRecoveryForm(list);
         crashForm.ShowDialog();
         if (crashForm.DialogResult == System.Windows.Forms.DialogResult.OK)
           return crashForm.FilesToOpen;

@@ -70,12 +70,11 @@ namespace Rhino.WindowsAPI
       if (m_mouseOver)
       {
         // paint a linear gradient from top to bottom
-        LinearGradientBrush lingrad = new LinearGradientBrush(this.ClientRectangle.Location,
+        using (LinearGradientBrush lingrad = new LinearGradientBrush(this.ClientRectangle.Location,
                                             new Point(0, this.ClientRectangle.Height),
                                             Color.FromArgb(252, 253, 255),
-                                            Color.FromArgb(237, 245, 255));
-
-        e.Graphics.FillRectangle(lingrad, this.ClientRectangle);
+                                            Color.FromArgb(237, 245, 255)))
+          e.Graphics.FillRectangle(lingrad, this.ClientRectangle);
       }
       else
       {
@@ -93,7 +92,8 @@ namespace Rhino.WindowsAPI
           // ClientRectangle starts at 0,0. Moving it to the label's Location puts the text where
           // the label would sit in the panel.
           r.Location = lbl.Location;
-          e.Graphics.DrawString(lbl.Text, lbl.Font, new SolidBrush(lbl.ForeColor), r);
+          using (SolidBrush brush = new SolidBrush(lbl.ForeColor))
+            e.Graphics.DrawString(lbl.Text, lbl.Font, brush, r);
           continue;
         }
 
@@ -111,8 +111,10 @@ namespace Rhino.WindowsAPI
             // Shrinks by one pixel on each side, because DrawRectangle reaches one pixel past
             // Width and Height.
             r.Inflate(-1, -1);
-            e.Graphics.FillRectangle(new SolidBrush(Color.WhiteSmoke), r);
-            e.Graphics.DrawRectangle(new Pen(Color.LightGray, 1), r);
+            using (SolidBrush brush = new SolidBrush(Color.WhiteSmoke))
+              e.Graphics.FillRectangle(brush, r);
+            using (Pen pen = new Pen(Color.LightGray, 1))
+              e.Graphics.DrawRectangle(pen, r);
           }
           continue;
         }
@@ -124,7 +126,8 @@ namespace Rhino.WindowsAPI
         // The border is drawn after the children so it sits on top of them.
         Rectangle r = this.ClientRectangle;
         r.Inflate(-1, -1);
-        e.Graphics.DrawRectangle(new Pen(Color.FromArgb(185, 215, 252), 1), r);
+        using (Pen pen = new Pen(Color.FromArgb(185, 215, 252), 1))
+          e.Graphics.DrawRectangle(pen, r);
       }
 
     }

@@ -64,7 +64,7 @@ namespace Rhino.WindowsAPI
     /// <param name="e"></param>
     protected void m_dlg_SelectionChanged(object sender, EventArgs e)
     {
-      bool enabled = false;
+      bool enabled = true;
       if (m_options_enabled_callback != null)
       {
         enabled = m_options_enabled_callback(m_dlg.SelectedFileTypeIndex);
@@ -460,7 +460,7 @@ namespace Rhino.WindowsAPI
       CommonFileDialogFilter filter = null;
       if (index >= 0 && index < m_filters.Count)
         filter = m_filters[index];
-      bool enabled = false;
+      bool enabled = true;
       if (filter != null)
       {
         foreach (string ext in filter.Extensions)
@@ -664,7 +664,7 @@ namespace Rhino.WindowsAPI
       int? plugin_type = plugin.GetValue("Type") as int?;
       if (plugin_type == null) return null;
       if (plugin_type != (int)type) return null;
-      Microsoft.Win32.RegistryKey filetypes = plugin.OpenSubKey("FileTypes");
+      using Microsoft.Win32.RegistryKey filetypes = plugin.OpenSubKey("FileTypes");
       if (filetypes == null) return null;
       foreach (string subkey_name in filetypes.GetValueNames())
       {
@@ -689,12 +689,12 @@ namespace Rhino.WindowsAPI
         plugins_key = ("Software\\TelteRa\\Rhinoceros\\5.0\\Plug-ins");
 
       // Open up all the registered plug-ins in the Local Machine hive
-      Microsoft.Win32.RegistryKey baseKey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(plugins_key);
+      using Microsoft.Win32.RegistryKey baseKey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(plugins_key);
       if (null != baseKey)
       {
         foreach (string key in baseKey.GetSubKeyNames())
         {
-          Microsoft.Win32.RegistryKey plugin = baseKey.OpenSubKey(key);
+          using Microsoft.Win32.RegistryKey plugin = baseKey.OpenSubKey(key);
           var plugin_filetypes = GetFileTypeFromPluginRegistry(plugin, type);
           if (plugin_filetypes != null)
             filters.AddRange(plugin_filetypes);
@@ -702,12 +702,12 @@ namespace Rhino.WindowsAPI
       }
 
       // "or" in any entries in the CurrentUser hive
-      Microsoft.Win32.RegistryKey baseKeyCU = Microsoft.Win32.Registry.CurrentUser.OpenSubKey(plugins_key);
+      using Microsoft.Win32.RegistryKey baseKeyCU = Microsoft.Win32.Registry.CurrentUser.OpenSubKey(plugins_key);
       if (null != baseKeyCU)
       {
         foreach (string key in baseKeyCU.GetSubKeyNames())
         {
-          Microsoft.Win32.RegistryKey plugin = baseKeyCU.OpenSubKey(key);
+          using Microsoft.Win32.RegistryKey plugin = baseKeyCU.OpenSubKey(key);
           var plugin_filetypes = GetFileTypeFromPluginRegistry(plugin, type);
           if (plugin_filetypes != null)
             filters.AddRange(plugin_filetypes);
