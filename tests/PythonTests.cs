@@ -387,9 +387,9 @@ namespace Tests
       Form main = MainWindow();
       ScriptForm editor = Interactive();
       EditorTabPage page = Page(editor);
-      page.Document.TextContent = "def f(a):\n    b = a * 2\n    return b\nx = 1\ny = f(x)\nz = y + 1\nprint('done', z)\n";
-      page.ToggleBreakpoint(4);
-      Assert.Equal(new[] { 5 }, Documents.ActiveDocument.GetBreakPointLines());
+      page.Document.TextContent = "def g(a):\n    return a * 2\ndef f(a):\n    b = a + 1\n    c = g(b)\n    return c\nx = 1\ny = f(x)\nz = y + 1\nprint('done', z)\n";
+      page.ToggleBreakpoint(7);
+      Assert.Equal(new[] { 8 }, Documents.ActiveDocument.GetBreakPointLines());
       var locals = new List<string>();
       string[] steps = { "m_tsbStepInto", "m_tsbStepOver", "m_tsbStepOut", "m_tsbStepOver", "m_tsbContinue" };
       List<int> lines = WhileDebugging(() => Menu(editor, "Run", "Debug"), (line, names) =>
@@ -397,13 +397,14 @@ namespace Tests
         locals.Add(string.Join(",", names.Where(n => n.Length == 1)));
         return steps[locals.Count - 1];
       });
-      Assert.Equal(new[] { 5, 2, 3, 6, 7 }, lines);
-      Assert.Equal(new[] { "f,x", "a,b", "a,b", "f,x,y", "f,x,y,z" }, locals);   // a function's frame lists b before it is set
-      Assert.Contains("done 3", Output(editor));
+      // Stepping out of f, which calls g before it returns, stops after f's call.
+      Assert.Equal(new[] { 8, 4, 5, 9, 10 }, lines);
+      Assert.Equal(new[] { "f,g,x", "a,b,c", "a,b,c", "f,g,x,y", "f,g,x,y,z" }, locals);   // a function's frame lists b and c before they are set
+      Assert.Contains("done 5", Output(editor));
       Assert.True(page.Document.ReadOnly == false);
 
       lines = WhileDebugging(() => Menu(editor, "Run", "Debug"), (line, names) => "m_tsbStop");
-      Assert.Equal(new[] { 5 }, lines);
+      Assert.Equal(new[] { 8 }, lines);
       Assert.DoesNotContain("done", Output(editor));
       Form stopped = Application.OpenForms.Cast<Form>().Single(f => f.GetType().FullName == "RhinoSplash.ExceptionForm");
       Assert.Contains("Break Python Script", Ui.Find<TextBox>(stopped, t => true).Text);
@@ -432,7 +433,7 @@ namespace Tests
     }
 
     [Fact]
-    public void LocalsShowADebuggerDisplayWithAnUnclosedBrace()
+    public void LocalsShowADebuggerDisplayWithAnUnclosedBraceAndLeaveAGeneratorUnused()
     {
       Type node_type = typeof(DebugVariableList).GetNestedType("ValueNode", BindingFlags.NonPublic);
       object node = node_type.GetMethod("CreateNodeHelper").Invoke(null, new object[] { "label", new Labelled(), true });
@@ -441,6 +442,13 @@ namespace Tests
       worker.Start();
       Assert.True(worker.Join(5000), "the value text never came");
       Assert.Equal("Label open{brace", text);
+
+      // A generator expanded in the locals keeps its values for the script.
+      PlugIn();
+      var scope = RhinoPython.Host.Engine.CreateScope();
+      RhinoPython.Host.Engine.Execute("g = (i for i in range(3))", scope);
+      node_type.GetMethod("CreateNodeHelper").Invoke(null, new object[] { "g", scope.GetVariable("g"), false });
+      Assert.Equal(3, RhinoPython.Host.Engine.Execute<int>("sum(g)", scope));
     }
 
     [Fact]

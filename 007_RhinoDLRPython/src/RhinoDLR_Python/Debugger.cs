@@ -154,10 +154,14 @@ namespace RhinoDLR_Python
         }
         else if (result == "return")
         {
-          // Leaving the current function switches to step-in so the caller's next line stops.
+          // Leaving the current function switches to step-in so the caller's next line stops; a
+          // return from a function it called only counts down.
           m_calldepth--;
-          priv_debug = false;
-          m_result = StepResult.StepIn;
+          if (m_calldepth < 1)
+          {
+            priv_debug = false;
+            m_result = StepResult.StepIn;
+          }
         }
       }
 

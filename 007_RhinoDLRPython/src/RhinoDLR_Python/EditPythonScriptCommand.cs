@@ -150,6 +150,7 @@ namespace RhinoDLR_Python
 
     Result RunInteractive(RhinoDoc doc)
     {
+      Rhino.RhinoApp.Closing -= OnAppClosing;
       Rhino.RhinoApp.Closing += OnAppClosing;
 
       RhinoPython.Host.SetupScriptContext(doc);

@@ -55,7 +55,8 @@ namespace RhinoDLR_Python
       gs.SetCommandPrompt(">>>");
       gs.AcceptNothing(true);
       gs.GetLiteralString();
-      if (gs.CommandResult() != Result.Success)
+      // An accepted empty line (Nothing) is an empty line for the shell.
+      if (gs.CommandResult() != Result.Success && gs.CommandResult() != Result.Nothing)
         return null;
       string text = gs.StringResult();
       // Returning null signals end of input to the shell, so "quit", "exit" and a cancelled or

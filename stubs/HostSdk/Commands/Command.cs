@@ -9,7 +9,7 @@ using System.Linq;
 
 namespace Rhino.Commands
 {
-  public enum Result { Success, Cancel }
+  public enum Result { Success, Cancel, Nothing }
 
   public enum RunMode { Interactive, Scripted }
 

@@ -36,6 +36,8 @@ namespace Rhino.Input.Custom
 
     public Result CommandResult()
     {
+      if (m_result == GetResult.Nothing)
+        return Result.Nothing;
       return m_result == GetResult.Cancel || m_result == GetResult.NoResult ? Result.Cancel : Result.Success;
     }
 

@@ -119,6 +119,7 @@ namespace Ripe.SharpDev
                     {
                         // make upper fold block touch next line below this fold
                         folds.Peek().end_line = f.end_line;
+                        folds.Peek().end_column = f.end_column;
                     }
                 }
 
@@ -144,6 +145,7 @@ namespace Ripe.SharpDev
                         {
                             // make upper fold block touch next line below this fold
                             folds.Peek().end_line = x.end_line;
+                            folds.Peek().end_column = x.end_column;
                         }
                     }
 

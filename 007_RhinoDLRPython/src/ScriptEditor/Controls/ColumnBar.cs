@@ -126,7 +126,7 @@ namespace ScriptEditor.Controls
 
       if (ColumnCount > 0)
       {
-        StringFormat format = new StringFormat();
+        using StringFormat format = new StringFormat();
         format.Alignment = StringAlignment.Center;
         format.LineAlignment = StringAlignment.Center;
         format.Trimming = StringTrimming.EllipsisCharacter;
@@ -153,11 +153,11 @@ namespace ScriptEditor.Controls
     }
     /// <summary>
     /// Returns i for the left edge of column i and i + 1 for its right edge, within 10 px. That
-    /// makes 0 the outer left edge and Length the outer right edge. Expects the columns to be set.
+    /// makes 0 the outer left edge and Length the outer right edge. -1 when no columns are set.
     /// </summary>
     private int GetColumnEdgeIndex(int mouseX)
     {
-      for (int i = 0; i < m_Columns.Length; i++)
+      for (int i = 0; i < ColumnCount; i++)
       {
         Rectangle block = m_Columns[i].Block;
 

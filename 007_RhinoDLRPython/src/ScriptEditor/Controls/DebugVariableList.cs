@@ -73,7 +73,9 @@ namespace ScriptEditor.Controls {
           }
           else {
 
-            System.Collections.IEnumerable enumerable = value as System.Collections.IEnumerable;
+            // An iterator, such as a generator, would be used up by listing it: its properties are
+            // shown instead.
+            System.Collections.IEnumerable enumerable = value is System.Collections.IEnumerator ? null : value as System.Collections.IEnumerable;
             System.Collections.IDictionary dictionary = value as System.Collections.IDictionary;
             // The dictionary test must come before the enumerable test. An IDictionary is also
             // IEnumerable and would otherwise be listed as entries under index names.
@@ -132,7 +134,8 @@ namespace ScriptEditor.Controls {
                         object[] attribArray2 = propType.GetCustomAttributes(typeof(DebuggerDisplayAttribute), false);
                         if (null != attribArray2 && attribArray2.Length > 0) {
                           DebuggerDisplayAttribute attrib = attribArray2[0] as DebuggerDisplayAttribute;
-                          sValueString = attrib.Name;
+                          if (!string.IsNullOrEmpty(attrib.Name))
+                            sValueString = attrib.Name;
                         }
 
                         ValueNode vn = new ValueNode(sValueString, element);
@@ -466,6 +469,7 @@ namespace ScriptEditor.Controls {
       e.Graphics.DrawLine(pen, 0, e.Bounds.Bottom - 1, m_treeview_variables.Width, e.Bounds.Bottom - 1);
       e.Graphics.DrawLine(pen, m_rect_column_data.Left, e.Bounds.Top, m_rect_column_data.Left, e.Bounds.Bottom);
       e.Graphics.DrawLine(pen, m_rect_column_type.Left, e.Bounds.Top, m_rect_column_type.Left, e.Bounds.Bottom);
+      format.Dispose();
     }
 
     void CollapseAllMenuClickEvent(object sender, EventArgs e) {
@@ -572,6 +576,12 @@ namespace ScriptEditor.Controls {
       if (disposing) {
         if (components != null) {
           components.Dispose();
+        }
+        if (m_text_brush != null) {
+          m_text_brush.Dispose();
+        }
+        if (m_dark_pen != null) {
+          m_dark_pen.Dispose();
         }
       }
       base.Dispose(disposing);

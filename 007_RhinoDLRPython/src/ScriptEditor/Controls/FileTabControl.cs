@@ -384,6 +384,9 @@ namespace ScriptEditor.Controls
       fillColour.Dispose();
       textcolout.Dispose();
       lowshader.Dispose();
+      highshade.Dispose();
+      outline.Dispose();
+      path.Dispose();
     }
     void DrawBottomEdge(Graphics g)
     {
@@ -443,7 +446,8 @@ namespace ScriptEditor.Controls
     {
       // With no tabs, this still places the new-file button so it can be hit before any paint.
       if (m_tabs == null || m_tabs.Count == 0)
-        ComputeFileTabRectangles(CreateGraphics());
+        using (Graphics g = CreateGraphics())
+          ComputeFileTabRectangles(g);
 
       if (m_tabs != null)
       {

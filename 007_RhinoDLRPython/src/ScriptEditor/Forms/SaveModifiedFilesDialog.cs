@@ -100,7 +100,7 @@ namespace ScriptEditor.Forms
 					m_last_prompt_list.Add(documents[i].Id);
 			}
 
-			var form = new SaveModifiedFilesDialog(documents);
+			using var form = new SaveModifiedFilesDialog(documents);
 			form.ShowInTaskbar = bCalledFromPlugInShutDown;
 			if (!form.SetupList())
 				return true; //no docs to show
