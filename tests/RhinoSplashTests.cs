@@ -119,6 +119,8 @@ namespace Tests
         skin.HostHideSplash();
         Assert.True(Pump(() => !splashThread.IsAlive), "ShowSplash returned");
         Assert.Contains("_-New \"" + Path.Combine(Folder, "templates", "Large.3dm") + "\"", Rhino.RhinoApp.CommandHistory);
+        // A tab asked for once the splash is gone (the licence panel's Evaluate) is let go.
+        Controller.GetMethod("SetActiveTab").Invoke(null, new[] { Enum.Parse(Controller.Assembly.GetType("RhinoSplash.Tabs"), "New") });
       }
     }
 

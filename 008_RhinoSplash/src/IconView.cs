@@ -26,6 +26,8 @@ namespace RhinoSplash
 
     public void Clear()
     {
+      for (int i = Controls.Count - 1; i >= 0; i--)
+        Controls[i].Dispose();
       Controls.Clear();
       m_next_y = 0;
     }

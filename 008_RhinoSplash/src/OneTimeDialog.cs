@@ -34,7 +34,7 @@ namespace RhinoSplash
           if (value)
             reg.SetValue(key + " Shown", "yes");
           else
-            reg.DeleteValue(key + " Shown");
+            reg.DeleteValue(key + " Shown", false);
         }
       }
     }

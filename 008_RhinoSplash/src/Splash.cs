@@ -358,7 +358,7 @@ namespace RhinoSplash
       if (o > 0.9999)
       {
         m_fade_timer.Stop();
-        var usage_stats_form = new UsageStatsEnabledDialog();
+        using var usage_stats_form = new UsageStatsEnabledDialog();
         if (!usage_stats_form.HasBeenShown)
           usage_stats_form.ShowDialog(this);
       }
@@ -422,7 +422,8 @@ namespace RhinoSplash
       // the right and bottom edges inside the client area.
       rect.Width -= 1;
       rect.Height -= 1;
-      e.Graphics.DrawRectangle(new Pen(UiColors.Border, 1), rect);
+      using (Pen pen = new Pen(UiColors.Border, 1))
+        e.Graphics.DrawRectangle(pen, rect);
     }
 
     private void Splash_Deactivate(object sender, EventArgs e)
@@ -612,7 +613,7 @@ namespace RhinoSplash
       rect.Offset(1, 1);
       rect.Width -= 2;
       rect.Height -= 2;
-      var pen = new Pen(Color.DarkGray, 1);
+      using var pen = new Pen(Color.DarkGray, 1);
       e.Graphics.DrawRectangle(pen, rect);
     }
 
@@ -1076,7 +1077,7 @@ namespace RhinoSplash
       else
         strRegPath = @"Software\TelteRa\Rhinoceros\5.0\Install";
 
-      Microsoft.Win32.RegistryKey key = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(strRegPath);
+      using Microsoft.Win32.RegistryKey key = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(strRegPath);
       if (key != null)
       {  
         string strUserName = Convert.ToString(key.GetValue("UserName"));

@@ -194,7 +194,7 @@ namespace RhinoSplash
       ChildDialogVisible = true;
       List<string> types = SplashData.GetSupportedFileTypes();
 
-      OpenFileDialog dialog = new OpenFileDialog();
+      using OpenFileDialog dialog = new OpenFileDialog();
       var sb = new StringBuilder();
       if (types != null)
       {
@@ -370,6 +370,8 @@ namespace RhinoSplash
 
     public static void SetActiveTab(Tabs activeTab)
     {
+      if (SplashForm == null)
+        return;
       SplashForm.SetActiveTab(activeTab);
     }
 

@@ -73,8 +73,7 @@ namespace RhinoSplash
         return;
 
       Label mouseOverTab = sender as Label;
-      // GetTabLabel throws for None and Open, so this needs New, Recent or License to be active.
-      // The active tab keeps its colour on hover.
+      // The active tab keeps its colour on hover; with no tab active (None) every tab takes it.
       if (mouseOverTab == GetTabLabel(ActiveTab))
         return;
       mouseOverTab.BackColor = hoverTabColor;
@@ -118,8 +117,8 @@ namespace RhinoSplash
     }
 
     /// <summary>
-    /// Only New, Recent and License map to a label. Open is a button rather than a selectable tab,
-    /// and any other value throws.
+    /// Only New, Recent and License map to a label, and None (no tab active yet) to null. Open is a
+    /// button rather than a selectable tab, and any other value throws.
     /// </summary>
     private Label GetTabLabel(Tabs tab)
     {
@@ -131,6 +130,8 @@ namespace RhinoSplash
           return RecentTab;
         case Tabs.License:
           return LicenseTab;
+        case Tabs.None:
+          return null;
         default:
           throw new Exception("Unexpected tab: " + tab);
       }
@@ -226,8 +227,8 @@ namespace RhinoSplash
       Rectangle activeTab = activeControl.ClientRectangle;
       activeTab.Offset(activeControl.Location);
 
-      Pen borderPen = new Pen( UiColors.Border );
-      Pen activePen = new Pen(UiColors.ActiveTabColor);
+      using Pen borderPen = new Pen( UiColors.Border );
+      using Pen activePen = new Pen(UiColors.ActiveTabColor);
 
       // The line under the active tab is drawn in the tab colour, so the tab looks open toward the
       // content. Elsewhere the bottom edge gets the border colour.

@@ -171,9 +171,10 @@ namespace RhinoSplash
       // bottom edges visible.
       r.Width -= 1;
       r.Height -= 1;
-      SolidBrush fillBrush = new SolidBrush(UiColors.UpdatesAvailableBackground);
+      using SolidBrush fillBrush = new SolidBrush(UiColors.UpdatesAvailableBackground);
       e.Graphics.FillRectangle(fillBrush, r);
-      e.Graphics.DrawRectangle(new Pen(hoverColor, 1), r);
+      using (Pen pen = new Pen(hoverColor, 1))
+        e.Graphics.DrawRectangle(pen, r);
     }
 
     private void SelectTemplatePanel_Paint(object sender, PaintEventArgs e)

@@ -96,18 +96,21 @@ namespace RhinoSplash
       if (m_image == null)
       {
         // draw empty thumb
-        e.Graphics.FillRectangle(new SolidBrush(Color.FromArgb(250, 250, 250)), thumb_rect);
-        e.Graphics.DrawRectangle(new Pen(new SolidBrush(Color.FromArgb(240, 240, 240)), 1), thumb_rect);
+        using (SolidBrush brush = new SolidBrush(Color.FromArgb(250, 250, 250)))
+          e.Graphics.FillRectangle(brush, thumb_rect);
+        using (Pen pen = new Pen(Color.FromArgb(240, 240, 240), 1))
+          e.Graphics.DrawRectangle(pen, thumb_rect);
       }
       else
       {
         // draw generated bitmap thumb
-        Bitmap bitmap = new Bitmap(thumb_rect.Width, thumb_rect.Height);
+        using Bitmap bitmap = new Bitmap(thumb_rect.Width, thumb_rect.Height);
 
         Image image = bitmap;
         ThumbnailCache.DrawImageToImage(m_image, ref image);
         e.Graphics.DrawImage(image, thumb_rect.Location);
-        e.Graphics.DrawRectangle(new Pen(new SolidBrush(Color.FromArgb(120, 120, 120)), 2), thumb_rect);
+        using (Pen pen = new Pen(Color.FromArgb(120, 120, 120), 2))
+          e.Graphics.DrawRectangle(pen, thumb_rect);
       }
     }
 

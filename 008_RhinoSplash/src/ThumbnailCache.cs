@@ -47,7 +47,7 @@ namespace RhinoSplash
     public static void DrawImageToImage(Image src, ref Image dest)
     {
       if (src == null || dest == null) return;
-      var g = Graphics.FromImage(dest);
+      using var g = Graphics.FromImage(dest);
       var unit = System.Drawing.GraphicsUnit.World;
       RectangleF bounds_src = src.GetBounds(ref unit);
       RectangleF bounds_dest = dest.GetBounds(ref unit);
@@ -64,7 +64,7 @@ namespace RhinoSplash
       new_size_src.Width = (int)(bounds_dest.Width * scale);
       new_size_src.Height = (int)(bounds_dest.Height * scale);
 
-      g.FillRectangle(new SolidBrush(Color.Red), bounds_dest);
+      g.FillRectangle(Brushes.Red, bounds_dest);
       RectangleF soureceRectangleF = new RectangleF(
         (src.Width - new_size_src.Width)/2,
         (src.Height - new_size_src.Height)/2,

@@ -93,6 +93,8 @@ namespace RhinoSplash
       int left = 0;
 
       // Rebuilt on every resize so the off-screen composite always matches the client size.
+      if (m_bmp != null)
+        m_bmp.Dispose();
       m_bmp = new Bitmap(ClientRectangle.Width, ClientRectangle.Height);
 
       for (int i = 0; i <= x_thumbnail_count*y_thumbnail_count; i++)
@@ -178,7 +180,7 @@ namespace RhinoSplash
         return;
 
       // Everything is drawn into m_bmp first and copied to the screen in one DrawImage call.
-      Graphics g = Graphics.FromImage(m_bmp);
+      using Graphics g = Graphics.FromImage(m_bmp);
       Rectangle background = new Rectangle(0, 0, m_bmp.Width, m_bmp.Height);
       g.FillRectangle(Brushes.White, background);
 
@@ -194,7 +196,8 @@ namespace RhinoSplash
       if (!Enabled)
       {
         ConvertToGrayscale(ref m_bmp);
-        g.FillRectangle(new SolidBrush(Color.FromArgb(128, 255, 255, 255)), background);
+        using (SolidBrush wash = new SolidBrush(Color.FromArgb(128, 255, 255, 255)))
+          g.FillRectangle(wash, background);
       }
       e.Graphics.DrawImage(m_bmp, 0, 0);
     }

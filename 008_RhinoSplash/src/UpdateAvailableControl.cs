@@ -86,8 +86,10 @@ namespace RhinoSplash
     /// </summary>
     public void DrawBackground(Graphics g, Pen p, PointF location, SizeF size, float radius)
     {
-      g.FillRectangle(new SolidBrush(UiColors.UpdatesAvailableBackground), location.X, location.Y, size.Width, size.Height);
-      g.DrawRectangle(new Pen(UiColors.Border), location.X, location.Y, size.Width - 1, size.Height - 1);
+      using (SolidBrush brush = new SolidBrush(UiColors.UpdatesAvailableBackground))
+        g.FillRectangle(brush, location.X, location.Y, size.Width, size.Height);
+      using (Pen pen = new Pen(UiColors.Border))
+        g.DrawRectangle(pen, location.X, location.Y, size.Width - 1, size.Height - 1);
     }
 
     /// <summary>

@@ -254,7 +254,7 @@ namespace Toolbars.Updates
       info.Edition = Edition.None;
       info.Version = RhinoVersion;
 
-      // Installation types without a case here leave Edition as Unknown, and the method then
+      // Installation types without a case here leave Edition as None, and the method then
       // returns null, so no update check or update page is attempted.
       switch (RhinoApp.InstallationType)
       {
