@@ -602,6 +602,10 @@ namespace RhinoWindows.Controls
       };
 
       RaiseEvent(e);
+
+      // The down button's state depends on the limit.
+      if (IsInitialized)
+        EnableUpDownButtons();
     }
 
     private static object CoerceMinimum(DependencyObject element, object value)
@@ -653,6 +657,10 @@ namespace RhinoWindows.Controls
       };
 
       RaiseEvent(e);
+
+      // The up button's state depends on the limit.
+      if (IsInitialized)
+        EnableUpDownButtons();
     }
 
     private static object CoerceMaximum(DependencyObject element, object value)
@@ -804,6 +812,7 @@ namespace RhinoWindows.Controls
 
     protected virtual void OnReadOnlyChanged(bool oldValue, bool newValue)
     {
+      EnableUpDownButtons();
     }
 
     public bool UpdateOnEndScroll
@@ -946,11 +955,11 @@ namespace RhinoWindows.Controls
       {
         if (_textBox != null)
         {
-          // The old part is emptied and detached before the new one is attached, so it stops
+          // The old part is detached, then emptied, before the new one is attached, so it stops
           // feeding Text.
-          _textBox.Text = string.Empty;
           TextBox.LostFocus -= TextBoxLostFocus;
           TextBox.TextChanged -= TextBoxTextChanged;
+          _textBox.Text = string.Empty;
         }
 
         _textBox = value;
