@@ -25,7 +25,7 @@ namespace Tests
       return new On3dmObjectAttributes { m_name = name, m_material_index = material, m_material_source = On3dmObjectAttributes.MaterialSource.material_from_object };
     }
 
-    /// <summary>Two meshes of different materials, a block instance and a light, as the active document, seen from its own camera.</summary>
+    /// <summary>Two meshes of different materials, a block instance and two lights, as the active document, seen from its own camera.</summary>
     static MRhinoDoc Document()
     {
       var doc = new MRhinoDoc();
@@ -36,6 +36,7 @@ namespace Tests
       IRhinoInstanceDefinition block = doc.m_instance_definition_table.AddInstanceDefinition("Chair & Table", new[] { new MRhinoObject(Quad(0), Attributes("Seat", 0)) });
       doc.AddObject(new MRhinoInstanceObject(block, OnXform.Translation(5, 6, 7), Attributes(null, -1)));
       doc.m_light_table.AddLight(new OnLight { m_style = OnLight.light_style.point_light, m_location = new On3dPoint(1, 2, 3) });
+      doc.m_light_table.AddLight(new OnLight { m_style = OnLight.light_style.linear_light });   // no XAML light: left out
       RhUtil.RhinoApp().m_active_doc = doc;
       RhUtil.RhinoApp().m_active_view.m_viewport.m_vp.m_location = new On3dPoint(3, -40, 12);
       return doc;

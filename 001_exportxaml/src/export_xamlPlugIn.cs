@@ -300,10 +300,16 @@ namespace export_xaml
       CultureInfo oldci = Thread.CurrentThread.CurrentCulture;
       CultureInfo ci = new CultureInfo("en-us");
       Thread.CurrentThread.CurrentCulture = ci;
-      // If WriteMyFile throws, the thread keeps the en-US culture because the restore below is not
-      // in a finally block.
-      int rc = WriteMyFile(lpsFileName, index, ref doc, ref options);
-      Thread.CurrentThread.CurrentCulture = oldci;
+      // The restore is in a finally block, so it also runs when WriteMyFile throws.
+      int rc;
+      try
+      {
+        rc = WriteMyFile(lpsFileName, index, ref doc, ref options);
+      }
+      finally
+      {
+        Thread.CurrentThread.CurrentCulture = oldci;
+      }
 
       GC.Collect();
       return rc;
@@ -817,6 +823,9 @@ namespace export_xaml
         if (!RhUtil.RhinoApp().ActiveDoc().m_light_table[i2].IsDeleted())
         {
           IOnLight light = RhUtil.RhinoApp().ActiveDoc().m_light_table[i2].Light();
+          // Only point, spot and directional lights have a XAML light; other lights are left out.
+          if (!light.IsPointLight() && !light.IsSpotLight() && !light.IsDirectionalLight())
+            continue;
           if (!WriteLight(ref modelGroup, ref light))
           {
             return 0;
@@ -2079,8 +2088,8 @@ namespace export_xaml
       }
       else
       {
-        // Light types that are not point, spot or directional make WriteLight fail, and that
-        // aborts the whole export.
+        // Light types that are not point, spot or directional make WriteLight fail; WriteMyFile
+        // leaves such lights out before calling it.
         return false;
       }
 

@@ -225,7 +225,7 @@ namespace RMA.OpenNURBS
 
   public class OnLight : IOnLight
   {
-    public enum light_style { point_light, directional_light, spot_light }
+    public enum light_style { point_light, directional_light, spot_light, linear_light }
     public light_style m_style = light_style.directional_light;
     public IOnColor m_diffuse = new OnColor(255, 255, 255);
     public On3dPoint m_location = new On3dPoint(0, 0, 0);
