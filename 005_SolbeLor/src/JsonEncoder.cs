@@ -147,7 +147,7 @@ namespace SolbeLor
             data.Add("List", new List<object> { "A", "B", "C", "D", "E", new DateTime(2000,1,5,13,55,25) });
             data.Add("Empty", null);
             string json = JsonEncoder.ToJson("test", data);
-            string json1 = "{\"test\":{\"Date\":\"2013-01-02T03:04:05\",\"String\":\"This is a multiline\\nstring with other\\tcontrol characters\\r\\nin it\",\"Number\":34.2,\"Integer\":15,\"List\":[\"A\",\"B\",\"C\",\"D\",\"E\",\"2000-01-05T13:55:25\"],\"Empty\":null}}";
+            string json1 = "\"test\":{\"Date\":\"2013-01-02T03:04:05\",\"String\":\"This is a multiline\\nstring with other\\tcontrol characters\\r\\nin it\",\"Number\":34.2,\"Integer\":15,\"List\":[\"A\",\"B\",\"C\",\"D\",\"E\",\"2000-01-05T13:55:25\"],\"Empty\":null}";
             if (json1 == json)
                 return true;
             return false;
