@@ -49,6 +49,12 @@ namespace LicenseOptions
         m_selected_fill_brush.Dispose();
         m_selected_fill_brush = null;
       }
+
+      if (null != m_selected_text_brush)
+      {
+        m_selected_text_brush.Dispose();
+        m_selected_text_brush = null;
+      }
     }
 
     /// <summary>

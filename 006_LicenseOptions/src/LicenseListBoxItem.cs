@@ -101,21 +101,24 @@ namespace LicenseOptions
       switch (m_status.LicenseType)
       {
         case LicenseType.NetworkCheckedOut:
-          DrawCircle(new Rectangle(icon_rect.Left + 2, icon_rect.Bottom - 10, 8, 8), new SolidBrush(Color.FromArgb(alpha, Color.LawnGreen)), e.Graphics);
+          using (var dot = new SolidBrush(Color.FromArgb(alpha, Color.LawnGreen)))
+            DrawCircle(new Rectangle(icon_rect.Left + 2, icon_rect.Bottom - 10, 8, 8), dot, e.Graphics);
           break;
         case LicenseType.Standalone:
           break;
         case LicenseType.NetworkLoanedOut:
-          DrawCircle(new Rectangle((icon_rect.Left + icon_rect.Width / 2) - 4, icon_rect.Bottom - 10, 8, 8), new SolidBrush(Color.FromArgb(alpha, Color.Yellow)), e.Graphics);
+          using (var dot = new SolidBrush(Color.FromArgb(alpha, Color.Yellow)))
+            DrawCircle(new Rectangle((icon_rect.Left + icon_rect.Width / 2) - 4, icon_rect.Bottom - 10, 8, 8), dot, e.Graphics);
           break;
         case LicenseType.Network:
-          DrawCircle(new Rectangle(icon_rect.Right - 10, icon_rect.Bottom - 10, 8, 8), new SolidBrush(Color.FromArgb(alpha, Color.Red)), e.Graphics);
+          using (var dot = new SolidBrush(Color.FromArgb(alpha, Color.Red)))
+            DrawCircle(new Rectangle(icon_rect.Right - 10, icon_rect.Bottom - 10, 8, 8), dot, e.Graphics);
           break;
 
       }
 
       var font = parent.Font;
-      var bold_font = new Font(font, FontStyle.Bold);
+      using var bold_font = new Font(font, FontStyle.Bold);
 
       if (designmode || font == null) font = new Font( "Arial", 8.25F);
 
