@@ -460,7 +460,7 @@ namespace Rhino.WindowsAPI
       CommonFileDialogFilter filter = null;
       if (index >= 0 && index < m_filters.Count)
         filter = m_filters[index];
-      bool enabled = true;
+      bool enabled = false;
       if (filter != null)
       {
         foreach (string ext in filter.Extensions)
